@@ -1,0 +1,11 @@
+using System;
+
+namespace A
+{
+    internal class LicenseException : Exception
+    {
+        internal LicenseException(string message) : base(message)
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace A
+{
+	internal class StrongNameValidator
+	{
+		internal static bool IsValid(string assemblyPath)
+		{
+			return true;
+		}
+	}
+}
