@@ -46,7 +46,7 @@ namespace Dungeons
 			RegisterAnimationEventHandlers((int)EAnimationId.Walk,   WalkAnimationEventHandler, WalkAnimationEventHandler);
 			RegisterAnimationEventHandlers((int)EAnimationId.Run,    RunAnimationEventHandler, RunAnimationEventHandler);
 			RegisterAnimationEventHandlers((int)EAnimationId.Attack, AttackAnimationEventHandler, AttackAnimationEventHandler, AttackAnimationEventHandler);
-			RegisterAnimationEventHandlers((int)EAnimationId.Die,    DeathAnimationEventHandler);
+			RegisterAnimationEventHandlers((int)EAnimationId.Death,    DeathAnimationEventHandler);
 			
 			SubStateMachine.AddState(new Engine.Logic.TState((int)ESubState.Hidden, OnEnterHiddenSubState, OnLoopHiddenSubState, OnLeaveHiddenSubState));
 			SubStateMachine.AddState(new Engine.Logic.TState((int)ESubState.Chase,  OnEnterChaseSubState,  OnLoopChaseSubState,  OnLeaveChaseSubState));
@@ -77,13 +77,13 @@ namespace Dungeons
 			// Normal difficulty keeps factor 1.0 and unscaled max damage. Easy plays attacks at
 			// 0.8x speed with max damage x0.75. Hard plays them at 1.2x with x1.25.
 			mAttackSpeedFactor = 1.0f;
-			switch (CharacterParams.LevelDifficulty)
+			switch ((EDifficulty)CharacterParams.LevelDifficulty)
 			{
-				case ELevelDifficulty.Easy:
+				case EDifficulty.Easy:
 					mAttackSpeedFactor = 0.8f;
 					ScaleMaxDamage(0.75f);
 					break;
-				case ELevelDifficulty.Hard:
+				case EDifficulty.Hard:
 					mAttackSpeedFactor = 1.2f;
 					ScaleMaxDamage(1.25f);
 					break;
@@ -451,7 +451,7 @@ namespace Dungeons
 		{
 			DefaultAnimationEnabled = false;
 			ResetLinearVelocity();
-			PlayAnimation((int)EAnimationId.Die, true);
+			PlayAnimation((int)EAnimationId.Death, true);
 			
 			CChaseMusicPlayer.Singleton.FadeOut(Id, true);
 

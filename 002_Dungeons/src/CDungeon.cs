@@ -309,7 +309,7 @@ namespace Dungeons
         /// <summary>
         /// Returns an empty array, not null, when names or map are missing.
         /// </summary>
-        public CArray<TMatrix> GetSpawnPoints(string[] dummyNames)
+        public CArray<TMatrix> GetSpawnPoints(params string[] dummyNames)
         {
             CArray<TMatrix> spawnPoints = new CArray<TMatrix>();
             if ((dummyNames != null) && (mTileMap != null))

@@ -98,7 +98,7 @@ namespace Dungeons
         }
 
         // Hard difficulty places no health pickups.
-        if (LevelParams.Difficulty != EDifficulty.Hard)
+        if (LevelParams.Difficulty != (int)EDifficulty.Hard)
         {
           spawnPoints = mDungeon.GetSpawnPoints("HealthSpawnPoint");
           // Total health is divided evenly and rounded; for example 100 over 3 points gives 33

@@ -694,7 +694,7 @@ namespace Dungeons
             IncreaseDamage(CMath.Round(adjustedDamage), true);
 
             // play hurt sound
-            PlaySound(ESoundId.Hurt);
+            PlaySound(ESoundId.Hurt, TTime.Zero);
         }
 
         protected override void OnIncreasedDamage(int points)
@@ -744,7 +744,7 @@ namespace Dungeons
 
         void PlaySounds(float velocity)
         {
-            CSource footSnd = GetSoundSource((int)ESoundId.Foot);
+            CSource footSnd = GetSoundSource((int)ESoundId.FootStep);
             if (footSnd != null)
             {
                 if (velocity > 0)

@@ -7,7 +7,6 @@ using Engine.Physics;
 using Engine.Games;
 using Engine.Persistence;
 
-using Dungeons.Core;
 #endregion
 
 namespace Dungeons

@@ -3,7 +3,6 @@
 using Engine;
 using Engine.Gui;
 
-using Dungeons.Core;
 #endregion
 
 namespace Dungeons

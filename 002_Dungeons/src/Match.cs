@@ -10,7 +10,6 @@ using Engine.Gui;
 using Engine.Physics;
 using Engine.Persistence;
 
-using Dungeons.Core;
 #endregion
 
 namespace Dungeons
@@ -97,5 +96,14 @@ namespace Dungeons
         Medium = 0,
         High,
         Low,
+    }
+
+    //======================================================================
+    public enum ECollisionGroupId
+    {
+        /// <summary>
+        /// Ray group of the bots' sight; groups 1 to 4 are used as numbers elsewhere.
+        /// </summary>
+        BotVision = 5,
     }
 }

@@ -1,0 +1,51 @@
+// Part of the plain stand-in for the engine that Dungeons was written against: headless, driven by typed commands.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+
+using Engine;
+using Engine.Audio;
+using Engine.Audio.API;
+using Engine.Games;
+using Engine.Games.API;
+using Engine.Games.Action;
+using Engine.Games.Resources;
+using Engine.Graphics;
+using Engine.Graphics.API;
+using Engine.Gui;
+using Engine.Gui.API;
+using Engine.Input;
+using Engine.Input.API;
+using Engine.Logic;
+using Engine.Logic.API;
+using Engine.Physics;
+using Engine.Physics.API;
+using Engine.TileMaps;
+
+namespace Engine.Animation
+{
+    public delegate void AnimationEventHandler(int eventIndex, int eventsCount);
+
+    public class CTextureAnimation
+    {
+        public int Id { get; internal set; }
+        public bool Finished { get; internal set; }
+        public float SpeedFactor { get; set; }
+        public Texture2D CurrentTexture { get; internal set; }
+        public void Play() { }
+        public void Update(TTime elapsed) { }
+        public bool AllEventsDispatched() => default;
+    }
+
+    public class CTextureAnimationDictionary
+    {
+        public CTextureAnimationDictionary(string fileName) { }
+        public void LoadTextures() { }
+        public CTextureAnimation GetTextureAnimation(int id) => default;
+    }
+
+}
