@@ -11,19 +11,19 @@ public static void AB(int I,string J){
 string componentName=J;
 int feature=I;
 string context=GX.J(1);lock(syncRoot){
-int licenseCount=DigitalRune.Licensing.M.Count;
-for(int i=0;i<licenseCount&&i<20;i++){if(TryLicense(DigitalRune.Licensing.M[i],context,feature)){return;}}
+int licenseCount=DigitalRune.Licensing.SerialNumbers.Count;
+for(int i=0;i<licenseCount&&i<20;i++){if(TryLicense(DigitalRune.Licensing.SerialNumbers[i],context,feature)){return;}}
 if(licenseCount==0){
 // Registered keys are tried only when no license was present before the attribute load.
 for(int i=0;i<registeredKeys.Count&&i<20;i++){if(TryRegisteredKey(registeredKeys[i],context,feature)){return;}}}
 LoadCallerAttributes();
 // Only entries added by the attribute load are tried here, starting at the count taken before it,
 // so earlier licenses are not tested twice.
-for(int i=licenseCount;i<DigitalRune.Licensing.M.Count&&i<20;i++){
-if(TryLicense(DigitalRune.Licensing.M[i],context,feature)){return;}}
+for(int i=licenseCount;i<DigitalRune.Licensing.SerialNumbers.Count&&i<20;i++){
+if(TryLicense(DigitalRune.Licensing.SerialNumbers[i],context,feature)){return;}}
 string message;
 if(flaggedLicenseFound){
-message=GX.J(163)+componentName+GX.J(182);}else if(DigitalRune.Licensing.M.Count>0){message=GX.J(163)+componentName+GX.J(562);}else if(registeredKeys.Count>0){
+message=GX.J(163)+componentName+GX.J(182);}else if(DigitalRune.Licensing.SerialNumbers.Count>0){message=GX.J(163)+componentName+GX.J(562);}else if(registeredKeys.Count>0){
 message=GX.J(163)+componentName+GX.J(964);}else{message=GX.J(163)+componentName+GX.J(1472);}
 // Bit 256 appends the last failed license state to the message.
 if((DigitalRune.GlobalSettings.ValidationLevelInternal&256)!=0){
@@ -53,4 +53,4 @@ throw new Exception(message);}}
 /// </summary>
 private static string GetSimpleName(Assembly assembly){string name=assembly.FullName;int commaIndex=name.IndexOf(',');
 if(commaIndex>=0){name=name.Substring(0,commaIndex);}return name;}}
-internal class M{}}
+internal partial class M{}}

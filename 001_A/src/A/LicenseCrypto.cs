@@ -31,13 +31,13 @@ namespace A
             }
             else
             {
-                LW hasher = new LW();
+                Md5Digest hasher = new Md5Digest();
                 hash = new byte[16];
                 foreach (byte[] part in parts)
                 {
-                    hasher.ac(part, 0, part.Length);
+                    hasher.BlockUpdate(part, 0, part.Length);
                 }
-                hasher.MK(hash, 0);
+                hasher.DoFinal(hash, 0);
                 return hash;
             }
         }
@@ -93,7 +93,7 @@ namespace A
 
         internal static bool VerifySignature(byte[] data, byte[] signature, byte[] publicKey)
         {
-            byte[] expected = TK.EW(signature, publicKey);
+            byte[] expected = RsaEngine.Decrypt(signature, publicKey);
             byte[] hash = null;
             if (GetKeySize(publicKey) <= 128)
             {
@@ -175,7 +175,7 @@ namespace A
                 }
                 hash[i] = (byte)(i + 1);
             }
-            return TK.MW(hash, key);
+            return RsaEngine.Encrypt(hash, key);
         }
 
         internal static byte[] Unwrap(byte[] data)

@@ -41,7 +41,7 @@ namespace A
 
 		internal static byte[] ReadBlock(byte[] buffer, ref int offset)
 		{
-			int length = AW.T(buffer, offset);
+			int length = LittleEndian.ToInt16(buffer, offset);
 			offset += 2;
 			byte[] data = new byte[length];
 			Array.Copy(buffer, offset, data, 0, length);

@@ -102,7 +102,7 @@ namespace A
 		internal byte[] ToShortBytes()
 		{
 			byte[] modulusBytes = this.modulus.HM();
-			byte[] exponentBytes = this.exponent.HM();
+			byte[] exponentBytes = this.publicExponent.HM();
 			byte[] result = new byte[7 + modulusBytes.Length + exponentBytes.Length];
 			result[0] = 0;
 			BitConverter.GetBytes((short)this.q.XK).CopyTo(result, 1);

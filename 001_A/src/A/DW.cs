@@ -1,0 +1,9 @@
+namespace A
+{
+    /// <summary>
+    /// The licence information of LicenseEventArgs.
+    /// </summary>
+    internal class DW
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace DigitalRune
+{
+	public enum PlatformID
+	{
+		Xbox360
+	}
+}
