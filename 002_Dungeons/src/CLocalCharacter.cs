@@ -545,6 +545,7 @@ namespace Dungeons
             if (display != null)
             {
                 display.UpdateWeaponTexture(mWeaponAnimation, mCamera.Position);
+                display.UpdateTimeDisplay(mLevelTime);
                 // Crosshair visibility is refreshed every other loop instead of every frame.
                 if (StateMachine.CurrentStateLoopCount % 2 == 0)
                 {

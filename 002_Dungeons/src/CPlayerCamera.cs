@@ -29,6 +29,7 @@ namespace Dungeons
         private float     mSineDistance;
         private TTime     mShakeTimer;
         private TTime     mShakeDuration;
+        private CFlashLight mFlashLight;
 
         // -------------------------------------------------------------
         public float    Speed { get; set; }
@@ -51,18 +52,20 @@ namespace Dungeons
             mSineDistance   = 0;
             // Looks along +Z until an enabled first-person camera supplies a real direction.
             mLookAtVector   = new TVector3( 0,0,1 );
+            mFlashLight     = new CFlashLight( flashLightName, flashLightOffset );
         }
 
         // ----------------------------------------------------------------------
         public override void Release()
         {
+            mFlashLight.Release();
             base.Release();
         }
 
         // ----------------------------------------------------------------------
         public float FlashLightRadius
         {
-            get { return 0; }
+            get { return mFlashLight.Radius; }
         }
 
         // ----------------------------------------------------------------------
@@ -97,6 +100,7 @@ namespace Dungeons
                 // Bounce and shake are added to the stored position on every frame and never
                 // written back to it, so they do not build up over time.
                 cam.Position = Position + GetBounceOffset( elapsed ) + GetShakeOffset( elapsed, cam );
+                mFlashLight.Update( elapsed, cam.Position, cam.Rotation );
             }
         }
 

@@ -1,41 +1,24 @@
 // Part of the plain stand-in for the engine that Dungeons was written against: headless, driven by typed commands.
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Text;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-
-using Engine;
-using Engine.Animation;
-using Engine.Audio;
-using Engine.Audio.API;
-using Engine.Games;
-using Engine.Games.API;
-using Engine.Games.Action;
-using Engine.Games.Resources;
-using Engine.Graphics;
-using Engine.Graphics.API;
-using Engine.Gui;
-using Engine.Gui.API;
-using Engine.Input;
-using Engine.Input.API;
-using Engine.Logic;
-using Engine.Logic.API;
-using Engine.Physics;
-using Engine.Physics.API;
-using Engine.TileMaps;
+using System.Xml.Linq;
+using Engine.Persistence;
 
 namespace Engine.Games
 {
+    /// <summary>The level's arena: only its params (the game builds the dungeon itself).</summary>
     public class CArena
     {
+        internal readonly CArenaParams Params;
+
+        internal CArena(CArenaParams param) { Params = param; }
     }
 
+    /// <summary>The `Arena` element of a level: its custom properties (tile set, map size, maze params, minimap).</summary>
     public class CArenaParams
     {
-        public CPropertyParser GetCustomProperties() => default;
+        internal readonly XElement Element;
+
+        internal CArenaParams(XElement element) { Element = element; }
+
+        public CPropertyParser GetCustomProperties() => CDataStore.Properties(Element);
     }
 }
-

@@ -1,36 +1,29 @@
 // Part of the plain stand-in for the engine that Dungeons was written against: headless, driven by typed commands.
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Text;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-
-using Engine;
-using Engine.Animation;
-using Engine.Audio;
-using Engine.Audio.API;
-using Engine.Games;
-using Engine.Games.API;
-using Engine.Games.Action;
-using Engine.Games.Resources;
-using Engine.Graphics;
-using Engine.Graphics.API;
-using Engine.Gui;
-using Engine.Gui.API;
-using Engine.Input;
-using Engine.Input.API;
-using Engine.Logic;
-using Engine.Logic.API;
-using Engine.Physics;
-using Engine.Physics.API;
-using Engine.TileMaps;
-
 namespace Engine.Games.Resources.API
 {
-    public static class NamespaceAnchor
+    /// <summary>"Loads" the named assets over a few frames (the level steps it once a frame).</summary>
+    internal class CContentLoader : IContentLoader
     {
-    }
+        private const int FramesPerAsset = 3;
+        private int mTotal;
+        private int mDone;
 
+        public void BeginLoadingAssets(string[] assetNames)
+        {
+            mDone = 0;
+            mTotal = 0;
+            foreach (string name in assetNames)
+                mTotal += name == null ? 0 : FramesPerAsset;
+        }
+
+        /// <summary>One frame of loading.</summary>
+        internal void Step()
+        {
+            if (mDone < mTotal)
+                mDone++;
+        }
+
+        public bool LoadingInProgress => mDone < mTotal;
+        public int LoadingPercent => mTotal == 0 ? 100 : mDone * 100 / mTotal;
+    }
 }

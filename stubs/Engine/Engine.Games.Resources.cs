@@ -1,38 +1,11 @@
 // Part of the plain stand-in for the engine that Dungeons was written against: headless, driven by typed commands.
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Text;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-
-using Engine;
-using Engine.Animation;
-using Engine.Audio;
-using Engine.Audio.API;
-using Engine.Games;
-using Engine.Games.API;
-using Engine.Games.Action;
-using Engine.Graphics;
-using Engine.Graphics.API;
-using Engine.Gui;
-using Engine.Gui.API;
-using Engine.Input;
-using Engine.Input.API;
-using Engine.Logic;
-using Engine.Logic.API;
-using Engine.Physics;
-using Engine.Physics.API;
-using Engine.TileMaps;
-
 namespace Engine.Games.Resources
 {
+    /// <summary>Incremental asset loader of a level (CLevel.ContentLoader).</summary>
     public interface IContentLoader
     {
         void BeginLoadingAssets(string[] assetNames);
         bool LoadingInProgress { get; }
         int LoadingPercent { get; }
     }
-
 }

@@ -1,36 +1,18 @@
 // Part of the plain stand-in for the engine that Dungeons was written against: headless, driven by typed commands.
 using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Text;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-
-using Engine;
-using Engine.Animation;
-using Engine.Audio;
-using Engine.Audio.API;
-using Engine.Games;
-using Engine.Games.API;
-using Engine.Games.Action;
-using Engine.Games.Resources;
 using Engine.Graphics.API;
-using Engine.Gui;
-using Engine.Gui.API;
-using Engine.Input;
-using Engine.Input.API;
-using Engine.Logic;
-using Engine.Logic.API;
-using Engine.Physics;
-using Engine.Physics.API;
-using Engine.TileMaps;
+using Engine.Instrumentation;
 
 namespace Engine.Graphics
 {
+    /// <summary>A colour, components 0..1.</summary>
     public struct TColor
     {
-        public TColor(float r, float g, float b, float a) { }
+        internal float R, G, B, A;
+
+        public TColor(float r, float g, float b, float a) { R = r; G = g; B = b; A = a; }
     }
 
     public interface ILight
@@ -72,13 +54,111 @@ namespace Engine.Graphics
         bool CapsuleInFrustum(TVector3 position, float height, float radius);
     }
 
-    public class CCameraGroup : Engine.Logic.CEntity
+    /// <summary>A light of the scene: a name, a radius and a transform.</summary>
+    internal class CLight : ILight
     {
-        public CCameraGroup(int entityId, int localPlayerIndex, bool splitScreen) : base(entityId) { }
-        public int ListenerIndex { get; set; }
-        public virtual void Activate(int index) { }
-        public virtual void ChangeCamera() { }
-        protected internal IFirstPersonShooterCamera GetFirstPersonShooterCamera() => default;
+        public string Name;
+        public float Radius { get; set; }
+        public TMatrix Transform { get; set; }
     }
 
+    /// <summary>One model drawn at many transforms; nothing is drawn, the transforms are kept.</summary>
+    internal class CModelInstances : IModelInstanceContainer
+    {
+        public string Name;
+        public Matrix[] Transforms;
+        public Texture2D Texture;
+
+        public void SetInstanceTransform(int index, Matrix transform) { Transforms[index] = transform; }
+        public void ChangeTexture(Texture2D texture) { Texture = texture; }
+    }
+
+    /// <summary>The free camera registered as "Free" (nothing to steer headless).</summary>
+    internal class CFreeCamera : IFreeCamera
+    {
+    }
+
+    /// <summary>The first-person camera of a camera group: eye position, yaw/pitch/roll, a 100-unit view cone.</summary>
+    internal class CFirstPersonCamera : IFirstPersonShooterCamera
+    {
+        private const float HalfFieldOfView = 50, FarDistance = 100, MaxPitch = 80;
+        private TAngle3 mRotation;
+
+        public bool Enabled { get; set; }
+        public int ListenerIndex { get; set; }
+        public TVector3 Position { get; set; }
+        public TVector3 Offset { get; set; } = new TVector3(0, 1.6f, 0);
+        public TAngle3 Rotation => mRotation;
+        public TVector3 LookAtVector => mRotation.LookAtVector;
+
+        public TVector3 RightVector
+        {
+            get
+            {
+                float yaw = MathHelper.ToRadians(mRotation.Yaw);
+                return new TVector3(-(float)Math.Cos(yaw), 0, (float)Math.Sin(yaw));
+            }
+        }
+
+        public void ResetRotation() { mRotation = TAngle3.Zero; }
+        public void LookHorizontal(TAngle angle, bool increment) { mRotation.Yaw = (increment ? mRotation.Yaw : 0) + angle.Degrees; }
+
+        public void LookVertical(TAngle angle, bool increment, bool clamp)
+        {
+            mRotation.Pitch = (increment ? mRotation.Pitch : 0) + angle.Degrees;
+            if (clamp)
+                mRotation.Pitch = CMath.Clamp(mRotation.Pitch, -MaxPitch, MaxPitch);
+        }
+
+        public void Roll(TAngle angle, bool increment) { mRotation.Roll = (increment ? mRotation.Roll : 0) + angle.Degrees; }
+
+        public bool SphereInFrustum(TVector3 center, float radius)
+        {
+            TVector3 toCenter = center - Position;
+            float distance = toCenter.Length;
+            if (distance <= radius)
+                return true;
+            if (distance - radius > FarDistance)
+                return false;
+            TVector3 look = LookAtVector;
+            float cos = (toCenter.X * look.X + toCenter.Y * look.Y + toCenter.Z * look.Z) / distance;
+            double angle = MathHelper.ToDegrees((float)(Math.Acos(CMath.Clamp(cos, -1, 1)) - Math.Asin(radius / distance)));
+            return angle <= HalfFieldOfView;
+        }
+
+        public bool CapsuleInFrustum(TVector3 position, float height, float radius)
+        {
+            return SphereInFrustum(position + new TVector3(0, height / 2, 0), height / 2 + radius);
+        }
+    }
+
+    /// <summary>The cameras of one local player: 0 its first-person camera, 1 the free camera.</summary>
+    public class CCameraGroup : Engine.Logic.CEntity
+    {
+        private readonly CFirstPersonCamera mCamera = new CFirstPersonCamera();
+
+        public CCameraGroup(int entityId, int localPlayerIndex, bool splitScreen) : base(entityId) { }
+
+        /// <summary>Index of the active camera (-1 before Activate).</summary>
+        internal int ActiveIndex { get; private set; } = -1;
+        internal CFirstPersonCamera Camera => mCamera;
+        public int ListenerIndex { get; set; }
+
+        public virtual void Activate(int index) { Switch(index); }
+
+        public virtual void ChangeCamera()
+        {
+            if (CameraManager.GetCamera<IFreeCamera>("Free") != null)
+                Switch(ActiveIndex == 0 ? 1 : 0);
+        }
+
+        private void Switch(int index)
+        {
+            ActiveIndex = index;
+            mCamera.Enabled = index == 0;
+            CEventLog.Write(index == 0 ? "camera FirstPerson" : "camera Free");
+        }
+
+        protected internal IFirstPersonShooterCamera GetFirstPersonShooterCamera() { return mCamera; }
+    }
 }

@@ -1,38 +1,64 @@
 // Part of the plain stand-in for the engine that Dungeons was written against: headless, driven by typed commands.
-using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Text;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
+using System.Linq;
 
-using Engine;
-using Engine.Animation;
-using Engine.Audio;
-using Engine.Audio.API;
-using Engine.Games;
-using Engine.Games.API;
-using Engine.Games.Action;
-using Engine.Games.Resources;
-using Engine.Graphics;
-using Engine.Graphics.API;
-using Engine.Gui;
-using Engine.Input;
-using Engine.Input.API;
-using Engine.Logic;
-using Engine.Logic.API;
-using Engine.Physics;
-using Engine.Physics.API;
-using Engine.TileMaps;
+using Engine.Instrumentation;
 
 namespace Engine.Gui.API
 {
+    /// <summary>Every layer of the data, created once; the open ones bottom to top.</summary>
     public static class LayerManager
     {
-        public static void OpenLayer(string name, object param = null) { }
-        public static void CloseLayer(string name) { }
-        public static CLayer GetLayer(string name) => default;
-    }
+        private static readonly Dictionary<string, CLayer> mLayers = new Dictionary<string, CLayer>();
 
+        /// <summary>The open layers, bottom to top.</summary>
+        internal static readonly List<CLayer> Open = new List<CLayer>();
+
+        internal static void Reset()
+        {
+            mLayers.Clear();
+            Open.Clear();
+        }
+
+        internal static void Add(CLayer layer) => mLayers[layer.Name] = layer;
+
+        /// <summary>The top-most open layer that captures input, or null.</summary>
+        internal static CLayer TopInputLayer => Open.LastOrDefault(l => l.CaptureInput);
+
+        /// <summary>Update of every open layer, bottom to top.</summary>
+        internal static void Update(TTime elapsed)
+        {
+            foreach (CLayer layer in Open.ToList())
+            {
+                if (layer.IsOpen)
+                    layer.Update(elapsed);
+            }
+        }
+
+        public static void OpenLayer(string name, object param = null)
+        {
+            CLayer layer = GetLayer(name);
+            if (layer == null)
+                throw new KeyNotFoundException("No layer in the data: " + name);
+            if (layer.IsOpen)
+                return;
+            Open.Add(layer);
+            layer.IsOpen = true;
+            CEventLog.Write("open " + name);
+            layer.OnOpen(param);
+        }
+
+        public static void CloseLayer(string name)
+        {
+            CLayer layer = GetLayer(name);
+            if (layer == null || !layer.IsOpen)
+                return;
+            Open.Remove(layer);
+            layer.IsOpen = false;
+            CEventLog.Write("close " + name);
+            layer.OnClose(false);
+        }
+
+        public static CLayer GetLayer(string name) => name != null && mLayers.TryGetValue(name, out CLayer layer) ? layer : null;
+    }
 }

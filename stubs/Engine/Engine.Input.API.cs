@@ -1,39 +1,47 @@
 // Part of the plain stand-in for the engine that Dungeons was written against: headless, driven by typed commands.
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Text;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
 
-using Engine;
-using Engine.Animation;
-using Engine.Audio;
-using Engine.Audio.API;
-using Engine.Games;
-using Engine.Games.API;
 using Engine.Games.Action;
-using Engine.Games.Resources;
-using Engine.Graphics;
-using Engine.Graphics.API;
-using Engine.Gui;
-using Engine.Gui.API;
-using Engine.Input;
-using Engine.Logic;
-using Engine.Logic.API;
-using Engine.Physics;
-using Engine.Physics.API;
-using Engine.TileMaps;
+using Engine.Instrumentation;
 
 namespace Engine.Input.API
 {
+    /// <summary>One controller (0), signed in as "Player1", that can purchase.</summary>
     public static class ControllerManager
     {
-        public static T GetProfileData<T>(int playerIndex) where T : Engine.Games.Action.CCommonProfileData => default;
-        public static T GetProfileData<T>(EControllerId controllerId) where T : Engine.Games.Action.CCommonProfileData => default;
-        public static IController GetActiveController(int playerIndex) => default;
-        public static IController GetController(EControllerId controllerId) => default;
-    }
+        private static readonly CController mController = new CController();
 
+        /// <summary>The signed-in profile of controller 0.</summary>
+        internal static CCommonProfileData Profile;
+
+        internal static void Reset() => Profile = null;
+
+        public static T GetProfileData<T>(int playerIndex) where T : CCommonProfileData => playerIndex == 0 ? Profile as T : null;
+
+        public static T GetProfileData<T>(EControllerId controllerId) where T : CCommonProfileData => GetProfileData<T>((int)controllerId);
+
+        public static IController GetActiveController(int playerIndex) => playerIndex == 0 ? mController : null;
+
+        public static IController GetController(EControllerId controllerId) => GetActiveController((int)controllerId);
+
+        private class CController : IController
+        {
+            private float mAmount;
+
+            public bool CanPurchase => true;
+            public PlayerIndex PlayerIndex => PlayerIndex.One;
+            public TTime LeftMotorVibrationTimer { get; set; }
+
+            public float LeftMotorVibrationAmount
+            {
+                get => mAmount;
+                set
+                {
+                    mAmount = value;
+                    if (value > 0)
+                        CEventLog.Write("rumble");
+                }
+            }
+        }
+    }
 }

@@ -1,30 +1,7 @@
 // Part of the plain stand-in for the engine that Dungeons was written against: headless, driven by typed commands.
-using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Text;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-
-using Engine;
-using Engine.Animation;
-using Engine.Audio;
-using Engine.Audio.API;
-using Engine.Games;
-using Engine.Games.API;
-using Engine.Games.Action;
-using Engine.Games.Resources;
-using Engine.Graphics;
-using Engine.Graphics.API;
-using Engine.Gui;
-using Engine.Gui.API;
-using Engine.Input.API;
-using Engine.Logic;
-using Engine.Logic.API;
-using Engine.Physics;
-using Engine.Physics.API;
-using Engine.TileMaps;
 
 namespace Engine.Input
 {
@@ -38,16 +15,48 @@ namespace Engine.Input
 
     public delegate void ActionCallback(TAction action, EControllerId controllerId);
 
+    /// <summary>An input binding; also the input event handed to its callback.</summary>
     public struct TAction
     {
-        public TAction(EDescriptor descriptor, Keys key, ActionCallback callback) { }
-        public TAction(EDescriptor descriptor, Buttons button, ActionCallback callback) { }
-        public TAction(EDescriptor descriptor, EMouseButton mouseButton, ActionCallback callback) { }
-        public TAction(EDescriptor descriptor, ActionCallback callback) { }
+        internal EDescriptor Descriptor;
+        internal Keys Key;
+        internal Buttons Button;
+        internal EMouseButton MouseButton;
+        internal ActionCallback Callback;
+
+        public TAction(EDescriptor descriptor, Keys key, ActionCallback callback) : this(descriptor, callback)
+        {
+            Key = key;
+        }
+
+        public TAction(EDescriptor descriptor, Buttons button, ActionCallback callback) : this(descriptor, callback)
+        {
+            Button = button;
+        }
+
+        public TAction(EDescriptor descriptor, EMouseButton mouseButton, ActionCallback callback) : this(descriptor, callback)
+        {
+            MouseButton = mouseButton;
+        }
+
+        public TAction(EDescriptor descriptor, ActionCallback callback)
+        {
+            this = default;
+            Descriptor = descriptor;
+            Callback = callback;
+        }
+
         public TVector2 Analog { get; internal set; }
         public TVector2 MouseMove { get; internal set; }
         public int MouseScroll { get; internal set; }
         public bool IsMouse { get; internal set; }
+
+        /// <summary>True when this binding listens for that input (same kind and key/button).</summary>
+        internal bool Matches(TAction input)
+        {
+            return Descriptor == input.Descriptor && Key == input.Key && Button == input.Button && MouseButton == input.MouseButton;
+        }
+
         public enum EDescriptor
         {
             KeyA,
@@ -61,6 +70,7 @@ namespace Engine.Input
             GamepadAnalogLeft,
             GamepadAnalogRight,
         }
+
         public enum EMouseButton
         {
             Left,
@@ -71,8 +81,11 @@ namespace Engine.Input
 
     public class CActionGroup
     {
+        internal readonly List<TAction> Actions = new List<TAction>();
+
         public CActionGroup() { }
-        public void AddAction(TAction action) { }
+
+        public void AddAction(TAction action) => Actions.Add(action);
     }
 
     public interface IController
@@ -82,5 +95,4 @@ namespace Engine.Input
         float LeftMotorVibrationAmount { get; set; }
         TTime LeftMotorVibrationTimer { get; set; }
     }
-
 }

@@ -1,36 +1,27 @@
 // Part of the plain stand-in for the engine that Dungeons was written against: headless, driven by typed commands.
-using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Text;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-
-using Engine;
-using Engine.Animation;
-using Engine.Audio;
-using Engine.Audio.API;
-using Engine.Games;
-using Engine.Games.API;
-using Engine.Games.Action;
-using Engine.Games.Resources;
-using Engine.Graphics;
-using Engine.Graphics.API;
-using Engine.Gui;
-using Engine.Gui.API;
-using Engine.Input;
-using Engine.Input.API;
 using Engine.Logic;
-using Engine.Physics;
-using Engine.Physics.API;
-using Engine.TileMaps;
 
 namespace Engine.Logic.API
 {
+    /// <summary>The world's entities by id.</summary>
     public static class World
     {
-        public static T GetEntityAs<T>(int entityId) where T : CEntity => default;
-    }
+        private static readonly Dictionary<int, CEntity> mEntities = new Dictionary<int, CEntity>();
 
+        public static T GetEntityAs<T>(int entityId) where T : CEntity
+        {
+            return mEntities.TryGetValue(entityId, out CEntity entity) ? entity as T : null;
+        }
+
+        internal static void Add(CEntity entity) { mEntities[entity.Id] = entity; }
+
+        internal static void Remove(CEntity entity)
+        {
+            if (GetEntityAs<CEntity>(entity.Id) == entity)
+                mEntities.Remove(entity.Id);
+        }
+
+        internal static void Reset() { mEntities.Clear(); }
+    }
 }

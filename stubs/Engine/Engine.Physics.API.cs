@@ -1,37 +1,34 @@
 // Part of the plain stand-in for the engine that Dungeons was written against: headless, driven by typed commands.
-using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Text;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-
-using Engine;
-using Engine.Animation;
-using Engine.Audio;
-using Engine.Audio.API;
-using Engine.Games;
-using Engine.Games.API;
-using Engine.Games.Action;
-using Engine.Games.Resources;
-using Engine.Graphics;
-using Engine.Graphics.API;
-using Engine.Gui;
-using Engine.Gui.API;
-using Engine.Input;
-using Engine.Input.API;
-using Engine.Logic;
-using Engine.Logic.API;
-using Engine.Physics;
-using Engine.TileMaps;
 
 namespace Engine.Physics.API
 {
+    /// <summary>The physics simulator: a ray detector that hits nothing, and the collision switches between groups.</summary>
     public static class Simulator
     {
-        public static ICollisionDetector CollisionDetector { get; internal set; }
-        public static void EnableCollisions(int groupA, int groupB, bool enable) { }
-    }
+        private static readonly HashSet<(int, int)> mDisabled = new HashSet<(int, int)>();
 
+        public static ICollisionDetector CollisionDetector { get; private set; } = new CCollisionDetector();
+
+        public static void EnableCollisions(int groupA, int groupB, bool enable)
+        {
+            var pair = groupA < groupB ? (groupA, groupB) : (groupB, groupA);
+            if (enable)
+                mDisabled.Remove(pair);
+            else
+                mDisabled.Add(pair);
+        }
+
+        /// <summary>Whether collisions between the two groups are on (as EnableCollisions left them).</summary>
+        internal static bool CollisionsEnabled(int groupA, int groupB)
+        {
+            return !mDisabled.Contains(groupA < groupB ? (groupA, groupB) : (groupB, groupA));
+        }
+
+        internal static void Reset()
+        {
+            mDisabled.Clear();
+            CollisionDetector = new CCollisionDetector();
+        }
+    }
 }

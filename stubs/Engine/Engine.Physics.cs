@@ -1,31 +1,4 @@
 // Part of the plain stand-in for the engine that Dungeons was written against: headless, driven by typed commands.
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Text;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-
-using Engine;
-using Engine.Animation;
-using Engine.Audio;
-using Engine.Audio.API;
-using Engine.Games;
-using Engine.Games.API;
-using Engine.Games.Action;
-using Engine.Games.Resources;
-using Engine.Graphics;
-using Engine.Graphics.API;
-using Engine.Gui;
-using Engine.Gui.API;
-using Engine.Input;
-using Engine.Input.API;
-using Engine.Logic;
-using Engine.Logic.API;
-using Engine.Physics.API;
-using Engine.TileMaps;
-
 namespace Engine.Physics
 {
     public interface ICollisionData
@@ -41,4 +14,11 @@ namespace Engine.Physics
         bool RayIntersectsAnything(TVector3 origin, TVector3 direction, float length);
     }
 
+    /// <summary>Ray tests of the stand-in: there is no collision geometry, so rays hit nothing.</summary>
+    internal class CCollisionDetector : ICollisionDetector
+    {
+        public int RayCollisionGroupId { get; set; }
+        public int DefaultRayCollisionGroupId => 0;
+        public bool RayIntersectsAnything(TVector3 origin, TVector3 direction, float length) { return false; }
+    }
 }

@@ -1,36 +1,43 @@
 // Part of the plain stand-in for the engine that Dungeons was written against: headless, driven by typed commands.
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Text;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
 
-using Engine;
-using Engine.Animation;
-using Engine.Audio;
-using Engine.Audio.API;
-using Engine.Games;
-using Engine.Games.API;
 using Engine.Games.Action;
-using Engine.Games.Resources;
-using Engine.Graphics;
-using Engine.Graphics.API;
 using Engine.Gui;
 using Engine.Gui.API;
-using Engine.Input;
-using Engine.Input.API;
-using Engine.Logic;
-using Engine.Logic.API;
-using Engine.Physics;
-using Engine.Physics.API;
-using Engine.TileMaps;
+using Engine.Instrumentation;
 
 namespace Engine.Platform
 {
-    public static class NamespaceAnchor
+    /// <summary>
+    /// The marketplace stand-in: it sells nothing and answers unpaid. Only the tests set Paid; the
+    /// frame after it turns true, the open layers (and the running level) hear OnGamePurchased.
+    /// </summary>
+    internal static class CMarketplace
     {
-    }
+        private static bool mAnnounced;
 
+        /// <summary>Set by tests only.</summary>
+        internal static bool Paid;
+
+        /// <summary>A run that starts paid has nothing to announce.</summary>
+        internal static void Reset() => mAnnounced = Paid;
+
+        internal static void Show(PlayerIndex playerIndex)
+        {
+            CEventLog.Write("marketplace: the stand-in sells nothing; the game stays unpaid");
+        }
+
+        /// <summary>Called each frame: announces a purchase once.</summary>
+        internal static void Update()
+        {
+            if (!Paid || mAnnounced)
+                return;
+            mAnnounced = true;
+            foreach (CLayer layer in LayerManager.Open.ToArray())
+            {
+                layer.OnGamePurchased();
+                (layer as CGameMode)?.NotifyGamePurchased();
+            }
+        }
+    }
 }

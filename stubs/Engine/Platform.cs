@@ -1,31 +1,6 @@
 // Part of the plain stand-in for the engine that Dungeons was written against: headless, driven by typed commands.
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Text;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-
-using Engine;
-using Engine.Animation;
-using Engine.Audio;
-using Engine.Audio.API;
-using Engine.Games;
-using Engine.Games.API;
-using Engine.Games.Action;
-using Engine.Games.Resources;
-using Engine.Graphics;
-using Engine.Graphics.API;
-using Engine.Gui;
-using Engine.Gui.API;
-using Engine.Input;
-using Engine.Input.API;
-using Engine.Logic;
-using Engine.Logic.API;
-using Engine.Physics;
-using Engine.Physics.API;
-using Engine.TileMaps;
 
 namespace Engine
 {
@@ -36,7 +11,12 @@ namespace Engine
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void AddCurrentAssembly()
         {
-            System.Reflection.Assembly assembly = System.Reflection.Assembly.GetCallingAssembly();
+            Add(System.Reflection.Assembly.GetCallingAssembly());
+        }
+
+        /// <summary>Registers an assembly whose classes the data names (tests register the game's).</summary>
+        internal static void Add(System.Reflection.Assembly assembly)
+        {
             if (!mAssemblies.Contains(assembly))
                 mAssemblies.Add(assembly);
         }
@@ -61,11 +41,11 @@ namespace Engine
         }
     }
 
+    /// <summary>A PC; the demo until the marketplace stand-in says paid (only tests can).</summary>
     public static class CPlatform
     {
-        public static bool IsDemoVersion { get; internal set; }
-        public static bool IsPC { get; internal set; }
-        public static void ShowMarketplaceDialog(Microsoft.Xna.Framework.PlayerIndex playerIndex) { }
+        public static bool IsDemoVersion => !Engine.Platform.CMarketplace.Paid;
+        public static bool IsPC => true;
+        public static void ShowMarketplaceDialog(Microsoft.Xna.Framework.PlayerIndex playerIndex) => Engine.Platform.CMarketplace.Show(playerIndex);
     }
 }
-
