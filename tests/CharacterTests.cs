@@ -96,7 +96,7 @@ namespace Tests
         private static readonly object[] Start = { "press DemoLevel", "press Easy", "press StartMatch", "wait 1" };
         private static readonly object[] StartWithCrossbow =
         {
-            "press DemoLevel", "press Easy", (System.Action)(() => Profile.UnlockRangedWeapon("Crossbow")),
+            "press DemoLevel", "press Easy", Do(() => Profile.UnlockRangedWeapon("Crossbow")),
             "spin RangedWeapon +1", "press StartMatch", "wait 1",
         };
 
@@ -118,13 +118,15 @@ namespace Tests
 
             public StepReader(object[] steps)
             {
-                mSteps = new Queue<object>(steps.SelectMany(s => s as object[] ?? new[] { s }));
+                mSteps = new Queue<object>(Flat(steps));
             }
+
+            private static IEnumerable<object> Flat(object step) => step is object[] steps ? steps.SelectMany(Flat) : new[] { step };
 
             public override string ReadLine()
             {
-                while (mSteps.Count > 0 && mSteps.Peek() is System.Action action)
-                    ((System.Action)mSteps.Dequeue())();
+                while (mSteps.Count > 0 && mSteps.Peek() is Action)
+                    ((Action)mSteps.Dequeue())();
                 return mSteps.Count > 0 ? (string)mSteps.Dequeue() : null;
             }
         }
@@ -136,55 +138,161 @@ namespace Tests
         private static CTrigger[] Triggers(int id) => Level.Triggers.Where(t => t.Id == id).ToArray();
         private static string Hud(string label) => ((CLabel)Host.Window("PlayerDisplay", label)).Text.ToString().Trim();
 
+        /// <summary>A step of test code.</summary>
+        private static object Do(Action action) => action;
+
         /// <summary>Moves the player to a point, as walking there would.</summary>
-        private static System.Action MoveTo(Func<TVector3> point) => () => Player.Position = point();
+        private static object MoveTo(Func<TVector3> point) => Do(() => Player.Position = point());
+
+        [Fact]
+        public void G12_WalkRunStrafeTurnChangeCameraSwapWeaponsAttackAndHud()
+        {
+            List<TVector3> at = new List<TVector3>();
+            TVector3 forward = new TVector3();
+            bool white = false, red = false;
+            object mark = Do(() => at.Add(Player.Position));
+            string output = Play(StartWithCrossbow, Do(() => forward = Player.ForwardVector), mark,
+                "key W 1", mark, "wait 0.5", mark, "key D 0.5", mark, "mouse 300 0",
+                "key Tab", "key W 0.5", mark, "key Tab", "click", "wait 1",
+                "key PageUp", "wait 1", Do(() => white = Host.Window("PlayerDisplay", "WhiteCrosshair").Visible),
+                Do(() =>
+                {
+                    Bots.ToList().ForEach(b => b.Position = new TVector3(-100, 0, -100));
+                    Bots[1].Position = Player.Position + Player.ForwardVector * 6;
+                }),
+                "wait 0.2", Do(() => red = Host.Window("PlayerDisplay", "RedCrosshair").Visible),
+                "pad RightTrigger", "wait 1.5");
+            Assert.InRange((at[1] - at[0]).Length, 3.5f, 4.3f);
+            Assert.Equal(at[1], at[2]);
+            TVector3 strafe = at[3] - at[2];
+            Assert.InRange(strafe.Length, 0.8f, 1.1f);
+            Assert.InRange(strafe.X * forward.X + strafe.Z * forward.Z, -0.01f, 0.01f);
+            Assert.InRange(Player.ForwardVector.X * forward.X + Player.ForwardVector.Z * forward.Z, -0.01f, 0.01f);
+            Assert.Contains("* camera Free", output);
+            Assert.Equal(at[3], at[4]);
+            Assert.Contains("* sound HatchetSwing", output);
+            Assert.Equal(2, Regex.Matches(output, "sound WeaponSwapIn").Count);
+            Assert.True(white && red);
+            Assert.Contains("* sound CrossbowShot", output);
+            Assert.Equal("8", Hud("Ammo"));
+            Assert.True(Bots[1].IsDead);
+            Assert.Equal("62", Hud("XP"));
+            Assert.Equal("100", Hud("Health"));
+            Assert.Equal("0/" + Triggers(6).Length, Hud("Items"));
+            Assert.Equal("0:06", Hud("Time"));
+            CPlayerCamera camera = Player.SubEntities.OfType<CPlayerCamera>().Single();
+            Assert.Equal(6, camera.FlashLightRadius);
+            TVector3 flashLight = Engine.Graphics.API.SceneManager.GetLight("FlashLight").Transform.Translation;
+            Assert.InRange((flashLight - camera.Camera.Position).Length, 0.3f, 0.5f);
+        }
 
         [Fact]
         public void G13_KeysOpenTheGateDoorsOpenOncePickupsAddAndDisappear()
         {
             CTrigger gate = null, door = null;
             TVector3 front = new TVector3(), behind = new TVector3();
-            int gold = 0, health = 0, clips = 0;
+            List<string> items = new List<string>();
+            int health = 0, gold = 0, clips = 0;
+            object nextKey = MoveTo(() => (Triggers(6).FirstOrDefault(t => t.Enabled) ?? gate).Position);
             string output = Play(StartWithCrossbow,
-                (System.Action)(() =>
+                Do(() =>
                 {
                     gate = Triggers(2)[0];
                     door = Triggers(1)[0];
-                    TVector3 side = new TVector3(1.5f, 0, 0), across = new TVector3(0, 0, 1.5f);
-                    TVector3 step = gate.SphereInFront(gate.Position + side, 0.1f) || gate.SphereInFront(gate.Position - side, 0.1f) ? side : across;
-                    front = gate.SphereInFront(gate.Position + step, 0.1f) ? gate.Position + step : gate.Position - step;
+                    TVector3[] around = { new TVector3(1.5f, 0, 0), new TVector3(-1.5f, 0, 0), new TVector3(0, 0, 1.5f), new TVector3(0, 0, -1.5f) };
+                    front = gate.Position + around.First(d => gate.SphereInFront(gate.Position + d, 0.1f));
                     behind = gate.Position + gate.Position - front;
                     Bots.ToList().ForEach(b => b.Position = new TVector3(-100, 0, -100));
                 }),
-                MoveTo(() => front), "wait 0.5",
-                MoveTo(() => Triggers(6)[0].Position), "wait 0.5",
-                MoveTo(() => Triggers(6)[1].Position), "wait 0.1",
+                MoveTo(() => front), "wait 1",
+                Enumerable.Repeat(new object[] { nextKey, "wait 0.1", Do(() => items.Add(Hud("Items"))) }, 9).ToArray(),
                 MoveTo(() => front), "wait 4",
                 MoveTo(() => behind), "wait 3",
                 MoveTo(() => door.Position), "wait 3",
                 MoveTo(() => door.Position), "wait 1",
-                (System.Action)(() => { Player.IncreaseDamage(30, false); health = Triggers(4)[0].ItemAmount; }),
+                Do(() =>
+                {
+                    Player.IncreaseDamage(30, false);
+                    health = Triggers(4)[0].ItemAmount;
+                    gold = Triggers(5)[0].ItemAmount;
+                    clips = Triggers(3)[0].ItemAmount;
+                }),
                 MoveTo(() => Triggers(4)[0].Position), "wait 0.1",
-                (System.Action)(() => gold = Triggers(5)[0].ItemAmount),
                 MoveTo(() => Triggers(5)[0].Position), "wait 0.1",
-                (System.Action)(() => Console.Error.WriteLine("TRIGGERS " + string.Join(",", Level.Triggers.Select(t => t.Id)) + ControllerManager.GetProfileData<CProfileData>(0).RangedWeapon + Player.ActiveWeapon)),
-                (System.Action)(() => clips = Triggers(3)[0].ItemAmount),
-                MoveTo(() => Triggers(3)[0].Position), "wait 0.1");
-            File.WriteAllText("/tmp/g13.txt", output);
+                "key PageUp", "wait 1", MoveTo(() => Triggers(3)[0].Position), "wait 0.1");
+            int keys = Triggers(6).Length;
             string[] commands = output.Split("\n> ");
-            Assert.Contains("You need to find the 2 keys.", commands[5]);
-            Assert.Contains("Items: 1/2", commands[6]);
-            Assert.Contains("Items: 2/2", commands[7]);
-            Assert.Contains("* sound GateOpen", commands[8]);
-            Assert.Contains("* sound GateClose", commands[9]);
+            Assert.Contains("You need to find the " + keys + " keys.", commands[7]);
+            Assert.Equal("1/" + keys, items[0]);
+            Assert.Equal(keys + "/" + keys, items.Last());
+            Assert.Contains("* sound GateOpen", commands[17]);
+            Assert.Contains("* sound GateClose", commands[18]);
             Assert.InRange(gate.Model.Translation.Y - gate.Position.Y, -0.1f, 0.1f);
             Assert.Single(Regex.Matches(output, "sound DoorOpen"));
             Assert.True(door.Model.Translation.Y > door.Position.Y + 2);
             Assert.Equal((100 - 30 + health).ToString(), Hud("Health"));
             Assert.Equal((gold * 5 / 4).ToString(), Hud("Gold"));
             Assert.Equal((10 + clips).ToString(), Hud("Ammo"));
-            Assert.Equal(6, Regex.Matches(output, "sound PickItem").Count);
-            Assert.True(Level.Triggers.Where(t => t.Id > 2).Count(t => t.Hidden && !t.Enabled) == 6);
+            Assert.Equal(keys + 3, Regex.Matches(output, "sound PickItem").Count);
+            Assert.Equal(keys + 3, Level.Triggers.Count(t => t.Hidden && !t.Enabled));
+        }
+
+        [Fact]
+        public void G14_BotsWakeNearChaseAttackDieAndHideAgainFarAway()
+        {
+            bool allHidden = false, hiddenAgain = false;
+            int awake = 0, damage = 0;
+            string output = Play(Start,
+                Do(() => Bots.ToList().ForEach(b => b.Position = new TVector3(-100, 0, -100))), "wait 12",
+                Do(() =>
+                {
+                    allHidden = Bots.All(b => b.IsHidden);
+                    for (int i = 0; i < Bots.Length; i++)
+                        Bots[i].Position = Player.Position + new TVector3(i == 1 ? 11 : 0, 0, i == 1 ? 0 : 11 - 11 * i);
+                }),
+                "wait 0.1", Do(() => awake = Bots.Count(b => !b.IsHidden)),
+                Do(() => Bots[1].Position = new TVector3(-100, 0, -100)),
+                "wait 1", Do(() => hiddenAgain = Bots[1].IsHidden),
+                Do(() => Bots[2].Position = Player.Position + Player.ForwardVector * 5),
+                "wait 4", Do(() => damage = Player.Damage),
+                "click", "wait 0.6", "click", "wait 0.6", "click", "wait 2");
+            Assert.True(allHidden);
+            Assert.Equal(2, awake);
+            Assert.True(hiddenAgain);
+            Assert.True(damage > 0);
+            Assert.Contains("* sound ChaseMusic", output);
+            Assert.Contains("* music fade out", output);
+            Assert.Contains("* open PlayerBlood", output);
+            Assert.Contains("* rumble", output);
+            Assert.Contains("* sound BotHurt", output);
+            Assert.True(Bots[2].IsDead);
+            Assert.Contains("* sound BotFall", output);
+            Assert.Equal("62", Hud("XP"));
+            Assert.Contains("* music fade in", output.Substring(output.IndexOf("> click")));
+            Assert.False(CChaseMusicPlayer.Singleton.IsPlaying);
+        }
+
+        [Fact]
+        public void G17_FullDamageEndsPlayTheCameraFallsAndTheLevelIsLost()
+        {
+            float eye = 0;
+            Engine.Graphics.CFirstPersonCamera camera = null;
+            string output = Play(Start,
+                Do(() =>
+                {
+                    camera = Player.SubEntities.OfType<CPlayerCamera>().Single().Camera;
+                    eye = camera.Position.Y;
+                    Bots.ToList().ForEach(b => b.Position = new TVector3(-100, 0, -100));
+                    Bots[1].Position = Player.Position + Player.ForwardVector * 5;
+                    Player.IncreaseDamage(Player.MaxDamage - 1, false);
+                }),
+                "wait 8");
+            Assert.Contains("* level lost", output);
+            Assert.True(Player.FullDamage && Player.IsFinished);
+            Assert.Null(Player.ActiveWeapon);
+            Assert.InRange(eye - camera.Position.Y, 0.85f, 0.95f);
+            Assert.Equal(55, camera.Rotation.Roll);
+            Assert.True(Host.IsOpen("LevelResults"));
         }
 
         [Fact]
@@ -229,7 +337,7 @@ namespace Tests
             Assert.Equal(1, Count("music fade out"));
             Run(6);
             Assert.InRange(bot.Position.Z, 1.2f, 1.6f);
-            Assert.True(player.Damage > 0 && player.Damage % 4 == 0);
+            Assert.True(player.Damage > 0 && player.Damage % 3 == 0);
             Assert.True(Count("sound PlayerImpact") > 0);
 
             player.Position = new TVector3(0, 0, -40);

@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text;
 using System.Xml.Linq;
 using Microsoft.Xna.Framework;
 
@@ -89,6 +88,7 @@ namespace Engine.Games.Action
             mWorld = world;
             Model = world;
             Id = CDataStore.Int(param.Element, "Id");
+            ItemAmount = CDataStore.Int(param.Element, "ItemAmount");
             Position = world.Translation;
             Enabled = true;
         }
@@ -103,7 +103,6 @@ namespace Engine.Games.Action
             return CReflectionHelper.Create<CTrigger>(className, new CTriggerParams(element), uniqueId, world);
         }
 
-        internal string Name => CDataStore.Text(mParams.Element, "Name");
         internal float Radius => CDataStore.Float(mParams.Element, "Radius", 1);
         internal bool Enabled { get; private set; }
         internal bool Hidden { get; private set; }
@@ -530,7 +529,7 @@ namespace Engine.Games.Action
             StateMachine = new CStateMachine();
             StateMachine.AddState(new TState(0, OnEnterWaitingState, OnLoopWaitingState, OnLeaveWaitingState));
             StateMachine.AddState(new TState(1, OnEnterPlayingState, OnLoopPlayingState, OnLeavePlayingState));
-            StateMachine.AddState(new TState(2, OnEnterFinishedState, OnLoopFinishedState, () => { }));
+            StateMachine.AddState(new TState(2, OnEnterFinishedState, OnLoopFinishedState, null));
             SubStateMachine = new CStateMachine();
             Display = LayerManager.GetLayer(CharacterTemplate?.Hud) as CCharacterDisplayLayer;
             if (param.BotParams != null)
@@ -556,12 +555,14 @@ namespace Engine.Games.Action
         }
 
         /// <summary>
-        /// The state machine (the game's loop), the sub-state machine while playing, then the skeletal animations,
-        /// the move, the weapons and the sub-entities. A zero time only updates the sub-entities.
+        /// The sub-entities (the camera), then the state machine (the game's loop), the sub-state machine while playing,
+        /// the skeletal animations, the move and the weapons. A zero time only updates the sub-entities.
         /// </summary>
         public override void Update(TTime elapsed)
         {
             ElapsedTime = elapsed;
+            foreach (CEntity entity in mSubEntities)
+                entity.Update(elapsed);
             float seconds = elapsed.FloatSeconds;
             if (seconds > 0 && mStarted)
             {
@@ -577,8 +578,6 @@ namespace Engine.Games.Action
                 foreach (CWeapon weapon in mWeapons)
                     weapon.Update(elapsed);
             }
-            foreach (CEntity entity in mSubEntities)
-                entity.Update(elapsed);
         }
 
         /// <summary>Goes to that main state (0 Waiting, 1 Playing, 2 Finished) if not in it.</summary>
@@ -680,6 +679,8 @@ namespace Engine.Games.Action
         public void ResetLinearVelocity() => LinearVelocity = new TVector3();
 
         protected internal void AddSubEntity(CEntity subEntity) => mSubEntities.Add(subEntity);
+
+        internal IReadOnlyList<CEntity> SubEntities => mSubEntities;
 
         protected internal IBotGuide BotGuide { get; internal set; }
         protected internal IPathFinder PathFinder { get; internal set; }

@@ -299,7 +299,7 @@ namespace Engine.Games.Action
                 foreach (CCharacter c in Locals)
                 {
                     float dx = c.Position.X - t.Position.X, dz = c.Position.Z - t.Position.Z;
-                    if (t.Enabled && dx * dx + dz * dz < t.Radius * t.Radius)
+                    if (t.Enabled && c.IsPlaying && dx * dx + dz * dz < t.Radius * t.Radius)
                         c.OnTrigger(t);
                 }
             }
@@ -317,7 +317,7 @@ namespace Engine.Games.Action
         protected internal virtual int OnLoopPlayingState(TTime elapsed)
         {
             UpdateWorld(elapsed);
-            bool finished = Locals.Any(c => c.IsFinished || c.FullDamage);
+            bool finished = Locals.Any(c => c.IsFinished);
             return finished || ObjectiveAchieved ? Finishing : Playing;
         }
 

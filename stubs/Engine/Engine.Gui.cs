@@ -169,6 +169,7 @@ namespace Engine.Gui
             List<TAction> matches = mGroups.SelectMany(g => g.Actions).Where(a => a.Matches(input)).ToList();
             foreach (TAction action in matches)
                 action.Callback(input, EControllerId.One);
+            (this as CMenu)?.FinishCancel();
         }
 
         public CWindow GetWindow(string name) => Windows.FirstOrDefault(w => w.Name == name);
@@ -363,8 +364,18 @@ namespace Engine.Gui
         /// <summary>Leaves the menu (not the main menu) and opens its parent menu if it is not open.</summary>
         protected internal virtual void OnCancel(TAction action, EControllerId controllerId)
         {
-            if (Name == CDataStore.Text(CDataStore.Root, "MainMenu"))
+            // The layer closes once the input is handled, so an override still runs on an open layer.
+            mClosingOnCancel = Name != CDataStore.Text(CDataStore.Root, "MainMenu");
+        }
+
+        private bool mClosingOnCancel;
+
+        /// <summary>Closes the menu after a cancel and opens its parent menu.</summary>
+        internal void FinishCancel()
+        {
+            if (!mClosingOnCancel)
                 return;
+            mClosingOnCancel = false;
             CloseThisLayer();
             string parent = CDataStore.Text(Params.Element, "Parent");
             if (parent != null && !LayerManager.GetLayer(parent).IsOpen)
