@@ -177,7 +177,8 @@ namespace Tests
             Host.Run(NewGame, paid: true);
             Win("SinglePlayerGameMode");
             Accept();
-            int xp = Profile.ExperiencePoints;
+            int xp = Profile.ExperiencePoints, score = Profile.GetTotalScore();
+            Assert.True(score > 0);
 
             Host.Run("accept\npress ResumeGame\n", paid: true, keepProfiles: true);
             CSinglePlayerGameMode mode = (CSinglePlayerGameMode)Mode("SinglePlayerGameMode");
@@ -185,6 +186,7 @@ namespace Tests
             Assert.Equal(1, mode.CurrentLevelParams.Difficulty);
             Assert.Equal(2, Profile.UnlockedLevels);
             Assert.Equal(xp, Profile.ExperiencePoints);
+            Assert.Equal(score, Profile.GetTotalScore());
         }
 
         [Fact]

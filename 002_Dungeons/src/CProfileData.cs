@@ -236,6 +236,13 @@ namespace Dungeons
                 // Save unlocked weapons.
                 SaveUnlockedWeapons(writer, mUnlockedMeleeWeapons);
                 SaveUnlockedWeapons(writer, mUnlockedRangedWeapons);
+
+                // Level scores.
+                writer.Write(mLevelScores != null ? mLevelScores.Length : 0);
+                for (int i = 0; mLevelScores != null && i < mLevelScores.Length; i++)
+                {
+                    writer.Write(mLevelScores[i]);
+                }
             }
 		}
 
@@ -281,6 +288,14 @@ namespace Dungeons
                 // Unlocked weapons.
                 LoadUnlockedWeapons(reader, mUnlockedMeleeWeapons);
                 LoadUnlockedWeapons(reader, mUnlockedRangedWeapons);
+
+                // Level scores.
+                int levelCount = reader.ReadInt32();
+                mLevelScores = levelCount > 0 ? new int[levelCount] : null;
+                for (int i = 0; i < levelCount; i++)
+                {
+                    mLevelScores[i] = reader.ReadInt32();
+                }
             }
 		}
 
