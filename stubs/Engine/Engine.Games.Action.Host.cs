@@ -88,8 +88,6 @@ namespace Engine.Games.Action
             mUserName = userName;
         }
 
-        private string FileName => Path.Combine("Profiles", mUserName + ".dat");
-
         public int InvertYAxis { get; set; }
         public bool YAxisInverted => InvertYAxis != 0;
         public bool RumbleEnabled { get; internal set; } = true;
@@ -102,8 +100,7 @@ namespace Engine.Games.Action
 
         public void Save()
         {
-            Directory.CreateDirectory("Profiles");
-            using (BinaryWriter writer = new BinaryWriter(File.Create(FileName)))
+            using (BinaryWriter writer = new BinaryWriter(Engine.Serialization.CProfileFiles.Create(mUserName)))
             {
                 writer.Write(InvertYAxis);
                 writer.Write(AimingSensitivityX);
@@ -119,9 +116,10 @@ namespace Engine.Games.Action
         /// <summary>Reads the save file back, if there is one.</summary>
         internal void Load()
         {
-            if (!File.Exists(FileName))
+            Stream file = Engine.Serialization.CProfileFiles.OpenRead(mUserName);
+            if (file == null)
                 return;
-            using (BinaryReader reader = new BinaryReader(File.OpenRead(FileName)))
+            using (BinaryReader reader = new BinaryReader(file))
             {
                 InvertYAxis = reader.ReadInt32();
                 AimingSensitivityX = reader.ReadInt32();

@@ -2,6 +2,7 @@
 using System.Collections.Generic;
 using System.Xml.Linq;
 using Engine.Persistence;
+using Engine.Cameras;
 
 namespace Engine.Graphics.API
 {

@@ -1,36 +1,25 @@
 // Part of the plain stand-in for the engine that Dungeons was written against: headless, driven by typed commands.
-using System;
-using System.Collections.Generic;
 using System.IO;
-using System.Text;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-
-using Engine;
-using Engine.Animation;
-using Engine.Audio;
-using Engine.Audio.API;
-using Engine.Games;
-using Engine.Games.API;
-using Engine.Games.Action;
-using Engine.Games.Resources;
-using Engine.Graphics;
-using Engine.Graphics.API;
-using Engine.Gui;
-using Engine.Gui.API;
-using Engine.Input;
-using Engine.Input.API;
-using Engine.Logic;
-using Engine.Logic.API;
-using Engine.Physics;
-using Engine.Physics.API;
-using Engine.TileMaps;
 
 namespace Engine.Serialization
 {
-    public static class NamespaceAnchor
+    /// <summary>The profiles' save files: Profiles/USER.dat in the working directory.</summary>
+    internal static class CProfileFiles
     {
-    }
+        private static string GetFileName(string userName) => Path.Combine("Profiles", userName + ".dat");
 
+        /// <summary>A new save file for the user.</summary>
+        public static Stream Create(string userName)
+        {
+            Directory.CreateDirectory("Profiles");
+            return File.Create(GetFileName(userName));
+        }
+
+        /// <summary>The user's save file, or null when there is none.</summary>
+        public static Stream OpenRead(string userName)
+        {
+            string fileName = GetFileName(userName);
+            return File.Exists(fileName) ? File.OpenRead(fileName) : null;
+        }
+    }
 }
