@@ -276,7 +276,7 @@ namespace Tests
         public void G17_FullDamageEndsPlayTheCameraFallsAndTheLevelIsLost()
         {
             float eye = 0;
-            Engine.Graphics.CFirstPersonCamera camera = null;
+            Engine.Cameras.CFirstPersonCamera camera = null;
             string output = Play(Start,
                 Do(() =>
                 {
