@@ -48,10 +48,11 @@ namespace Tests
             Wait(0.04f);
         }
 
-        /// <summary>The boss is killed by the player; the level ends after its last moments and the results show.</summary>
+        /// <summary>The boss is killed by the player, then a bot; the level ends after the boss's last moments and the results show.</summary>
         private static void Win(string mode)
         {
             Player(mode).OnEnemyKilled(200, true);
+            Player(mode).OnEnemyKilled(0, false);
             Wait(8);
         }
 

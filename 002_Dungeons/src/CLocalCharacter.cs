@@ -724,9 +724,7 @@ namespace Dungeons
 
             // collect xp
             mLevelXP += xp;
-            // Each kill overwrites the flag, so a later non-boss kill clears it and resets how
-            // ObjectiveAchieved sees the boss.
-            mBossKilled = boss;
+            mBossKilled = mBossKilled || boss;
 
             // update profile
             CProfileData profileData = GetProfileData();

@@ -53,8 +53,27 @@ namespace Engine.Graphics.Effects
             }
             TVector3 p = player.Position;
             output.WriteLine(string.Format(System.Globalization.CultureInfo.InvariantCulture,
-                "you {0:0.0},{1:0.0}  health {2}/{3}  {4}", p.X, p.Z, player.MaxDamage - player.Damage, player.MaxDamage,
-                paused ? "Paused" : mStates[level.State]));
+                "you {0:0.0},{1:0.0}  health {2}/{3}  {4}{5}", p.X, p.Z, player.MaxDamage - player.Damage, player.MaxDamage,
+                paused ? "Paused" : mStates[level.State], Bots(level, player)));
+        }
+
+        /// <summary>Where the living visible bots are, as a first-person view would show them: distance and turn.</summary>
+        private static string Bots(CLevel level, CCharacter player)
+        {
+            string text = "";
+            TVector3 f = player.ForwardVector;
+            for (int i = 0; i < level.BotCharactersCount; i++)
+            {
+                CCharacter bot = level.GetBotCharacter(i);
+                if (!bot.Visible || bot.FullDamage)
+                    continue;
+                bool boss = bot.CharacterParams.BotParams.GetCustomProperties().GetBoolProperty("Boss");
+                TVector3 d = bot.Position - player.Position;
+                double angle = Math.Atan2(f.X * d.Z - f.Z * d.X, f.X * d.X + f.Z * d.Z) * 180 / Math.PI;
+                text += string.Format(System.Globalization.CultureInfo.InvariantCulture, "  {0} {1:0.0} away {2:0}deg {3}",
+                    boss ? 'B' : 'b', Math.Sqrt(d.X * d.X + d.Z * d.Z), Math.Abs(angle), angle < 0 ? "left" : "right");
+            }
+            return text;
         }
 
         /// <summary>Walls and floors: tile (x, y) at [2y+1, 2x+1], its sides around it.</summary>
