@@ -11,6 +11,19 @@ using Engine.Persistence;
 
 namespace Engine.Games
 {
+    /// <summary>Pad A, Start and Enter bound to one callback, as the splash and start screens take them.</summary>
+    internal static class CStartActions
+    {
+        public static void AddStartActions(this CLayer layer, ActionCallback callback)
+        {
+            CActionGroup group = new CActionGroup();
+            group.AddAction(new TAction(TAction.EDescriptor.Gamepad, Buttons.A, callback));
+            group.AddAction(new TAction(TAction.EDescriptor.Gamepad, Buttons.Start, callback));
+            group.AddAction(new TAction(TAction.EDescriptor.KeyA, Keys.Enter, callback));
+            layer.AddInputActionGroup(group);
+        }
+    }
+
     /// <summary>A splash that stays for its `Time` (seconds), or until pad A/Start/Enter, then opens its `Next` layer.</summary>
     public class CSkippableSplashScreen : CLayer
     {
@@ -18,11 +31,7 @@ namespace Engine.Games
 
         public CSkippableSplashScreen(CLayerParams param) : base(param)
         {
-            CActionGroup group = new CActionGroup();
-            group.AddAction(new TAction(TAction.EDescriptor.Gamepad, Buttons.A, Skip));
-            group.AddAction(new TAction(TAction.EDescriptor.Gamepad, Buttons.Start, Skip));
-            group.AddAction(new TAction(TAction.EDescriptor.KeyA, Keys.Enter, Skip));
-            AddInputActionGroup(group);
+            this.AddStartActions(Skip);
         }
 
         public bool PollActiveControllersOnly { get; set; }
@@ -55,11 +64,7 @@ namespace Engine.Games
     {
         public CStartScreen(CLayerParams param) : base(param)
         {
-            CActionGroup group = new CActionGroup();
-            group.AddAction(new TAction(TAction.EDescriptor.Gamepad, Buttons.A, OnStart));
-            group.AddAction(new TAction(TAction.EDescriptor.Gamepad, Buttons.Start, OnStart));
-            group.AddAction(new TAction(TAction.EDescriptor.KeyA, Keys.Enter, OnStart));
-            AddInputActionGroup(group);
+            this.AddStartActions(OnStart);
         }
 
         protected internal string LoadingLabel => "Loading";
