@@ -42,6 +42,7 @@ namespace Tests
                 Console.SetIn(oldIn);
                 Console.SetOut(oldOut);
                 Engine.Platform.CMarketplace.Paid = false;
+                Engine.Platform.CMarketplace.PurchaseAllowed = true;
             }
             return output.ToString();
         }

@@ -89,6 +89,14 @@ namespace Tests
         }
 
         [Fact]
+        public void LevelSetupRevertsALockedWeaponPickedWithoutGoldWhenTheMatchStarts()
+        {
+            Host.Run("accept\npress DemoLevel\npress Easy\nspin MeleeWeapon +1\nspin RangedWeapon +1\npress StartMatch\n");
+            Assert.Equal("Hatchet", Profile.MeleeWeapon);
+            Assert.Equal("None", Profile.RangedWeapon);
+        }
+
+        [Fact]
         public void G10_LoadingShowsTheDescriptionAndRisingPercentagesThenCloses()
         {
             string output = Host.Run("accept\npress DemoLevel\npress Easy\npress StartMatch\n" + string.Concat(Enumerable.Repeat("wait 0.034\n", 14)));
@@ -215,7 +223,8 @@ namespace Tests
         [Fact]
         public void GameLevelPlacesNoHealthOnHardAndArrowsForARangedWeapon()
         {
-            Host.Run("accept\npress NewGame\npress Hard\nspin RangedWeapon +1\npress StartMatch\nwait 1\n", paid: true);
+            Host.Run("accept\npress NewGame\npress Hard\nspin RangedWeapon +1\npress StartMatch\nwait 1\n", paid: true,
+                hookLine: 3, hook: () => Profile.UnlockRangedWeapon("Crossbow"));
             Assert.Empty(Amounts("SinglePlayerGameMode", 4));
             int[] arrows = Amounts("SinglePlayerGameMode", 3);
             Assert.NotEmpty(arrows);

@@ -51,6 +51,14 @@ namespace Tests
         }
 
         [Fact]
+        public void G2_UnlockWhereThePlayerMayNotPurchaseOpensPurchaseNotAllowed()
+        {
+            string output = Host.Run("accept\npress Unlock\n", hookLine: 1, hook: () => Engine.Platform.CMarketplace.PurchaseAllowed = false);
+            Assert.Contains("open PurchaseNotAllowedDialog", output);
+            Assert.DoesNotContain("marketplace:", output);
+        }
+
+        [Fact]
         public void G2_PurchaseSwitchesMainMenuToFullVersion()
         {
             string output = Host.Run("accept\nfocus Unlock\nwait 0.1\n", hookLine: 2, hook: Host.Pay);

@@ -827,7 +827,8 @@ namespace Engine.Games.Action
 
         /// <summary>
         /// The first other visible character whose capsule (a vertical segment from its feet, with its radius) the aim
-        /// passes within range; the contact is the nearest point of the aim to the capsule's axis.
+        /// passes within range; the contact is the nearest point of the aim to the capsule's axis. A character whose
+        /// collision group (1 the player, 2 the bots) has its collisions with the shots' group (4) turned off is missed.
         /// </summary>
         internal CCharacter FindTarget(float range, out TVector3 contact)
         {
@@ -838,7 +839,8 @@ namespace Engine.Games.Action
                 return null;
             foreach (CCharacter other in mCharacters)
             {
-                if (other == this || !other.Visible || !other.CapsuleEnabled || !other.IsPlaying)
+                if (other == this || !other.Visible || !other.CapsuleEnabled || !other.IsPlaying
+                    || !Engine.Physics.API.Simulator.CollisionsEnabled(other.IsLocal ? 1 : 2, 4))
                     continue;
                 TVector3 toOther = other.Position - mAimPosition;
                 float along = (toOther.X * mAimDirection.X + toOther.Z * mAimDirection.Z) / flat;

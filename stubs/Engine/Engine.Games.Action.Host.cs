@@ -58,10 +58,11 @@ namespace Engine.Games.Action
         /// <summary>Resets the engine's static state, so one process can run the program again.</summary>
         private static void ResetAll()
         {
+            LayerManager.Reset();
+            CEventLog.Flush();
             CEventLog.Output = Console.Out;
             CEventLog.History.Clear();
             CFrameClock.FrameCount = 0;
-            LayerManager.Reset();
             ControllerManager.Reset();
             ScoreBoardManager.Reset();
             SoundPlayer.Reset();

@@ -64,6 +64,9 @@ namespace Engine.Games.Action
         internal readonly List<CCharacter> Bots = new List<CCharacter>();
         internal readonly CArray<TSharedCharacterData> SharedData = new CArray<TSharedCharacterData>();
 
+        /// <summary>The `GameModeId` of the game mode layer that runs the level.</summary>
+        internal int GameModeId;
+
         public CCharacterManager(CLevelParams param) { mParams = param; }
 
         internal IEnumerable<CCharacter> All => Locals.Concat(Bots);
@@ -97,7 +100,7 @@ namespace Engine.Games.Action
                 LevelDifficulty = mParams.Difficulty,
                 SharedData = SharedData,
                 PublishScores = CDataStore.Bool(e, "PublishScores", true),
-                GameModeId = CDataStore.Int(e, "GameModeId"),
+                GameModeId = GameModeId,
                 StageId = CDataStore.Int(e, "StageId"),
             };
         }
@@ -254,6 +257,7 @@ namespace Engine.Games.Action
                     return;
                 case 2:
                     Manager = CReflectionHelper.Create<CCharacterManager>(CDataStore.Text(LevelParams.Element, "CharacterManager", typeof(CCharacterManager).FullName), LevelParams);
+                    Manager.GameModeId = CDataStore.Int(Mode.Params.Element, "GameModeId");
                     OnLoadingStep(1);
                     return;
                 case 3:

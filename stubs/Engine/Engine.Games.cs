@@ -85,12 +85,28 @@ namespace Engine.Games
         protected internal string LoadingLabel => "Loading";
     }
 
-    /// <summary>The local or global list of ScoreBoardManager in the labels Row1, Row2, ...</summary>
+    /// <summary>
+    /// The local or global list of ScoreBoardManager in the labels Row1, Row2, ...; up and down (DPad, left
+    /// stick, Up/Down keys) scroll it by one entry, at most once per ScrollingDelay while held.
+    /// </summary>
     public class CScoreBoardLayer : CMenu
     {
         private bool mGlobal;
+        private int mFirstRow;
+        private float mSinceScroll;
 
-        public CScoreBoardLayer(CLayerParams param) : base(param) { }
+        public CScoreBoardLayer(CLayerParams param) : base(param)
+        {
+            CActionGroup group = new CActionGroup();
+            group.AddAction(new TAction(TAction.EDescriptor.Gamepad, Buttons.DPadUp, (a, c) => Scroll(-1, true)));
+            group.AddAction(new TAction(TAction.EDescriptor.Gamepad, Buttons.DPadDown, (a, c) => Scroll(1, true)));
+            group.AddAction(new TAction(TAction.EDescriptor.KeyA, Keys.Up, (a, c) => Scroll(-1, true)));
+            group.AddAction(new TAction(TAction.EDescriptor.KeyA, Keys.Down, (a, c) => Scroll(1, true)));
+            group.AddAction(new TAction(TAction.EDescriptor.KeyH, Keys.Up, (a, c) => Scroll(-1, false)));
+            group.AddAction(new TAction(TAction.EDescriptor.KeyH, Keys.Down, (a, c) => Scroll(1, false)));
+            group.AddAction(new TAction(TAction.EDescriptor.GamepadAnalogLeft, (a, c) => Scroll(a.Analog.Y > 0.5f ? -1 : a.Analog.Y < -0.5f ? 1 : 0, false)));
+            AddInputActionGroup(group);
+        }
 
         protected internal string ScoreDisplayFormat { get; set; } = "{0} {1} {2}";
         protected internal string TimeDisplayFormat { get; set; } = "{0} {1} {2}";
@@ -99,25 +115,51 @@ namespace Engine.Games
         protected internal override void OnOpen(object param)
         {
             mGlobal = false;
+            mFirstRow = 0;
             base.OnOpen(param);
             ShowList();
+        }
+
+        public override void Update(TTime elapsed)
+        {
+            base.Update(elapsed);
+            mSinceScroll += elapsed.FloatSeconds;
         }
 
         protected internal void ToggleLocalGlobal()
         {
             mGlobal = !mGlobal;
+            mFirstRow = 0;
+            ShowList();
+        }
+
+        private List<ScoreBoardManager.CEntry> List => (mGlobal ? ScoreBoardManager.Global : ScoreBoardManager.Local).OrderByDescending(e => e.Score).ToList();
+
+        private int Rows => Windows.Count(w => w.Name.StartsWith("Row"));
+
+        /// <summary>Moves the shown rows by one entry; a held input waits for ScrollingDelay between steps.</summary>
+        private void Scroll(int step, bool pressed)
+        {
+            int first = System.Math.Clamp(mFirstRow + step, 0, System.Math.Max(0, List.Count - Rows));
+            if (first == mFirstRow || (!pressed && mSinceScroll < ScrollingDelay.FloatSeconds))
+                return;
+            mFirstRow = first;
+            mSinceScroll = 0;
             ShowList();
         }
 
         private void ShowList()
         {
-            List<ScoreBoardManager.CEntry> list = (mGlobal ? ScoreBoardManager.Global : ScoreBoardManager.Local).OrderByDescending(e => e.Score).ToList();
-            int rows = Windows.Count(w => w.Name.StartsWith("Row"));
+            List<ScoreBoardManager.CEntry> list = List;
+            int rows = Rows;
             for (int i = 0; i < rows; i++)
-                ChangeLabelText("Row" + (i + 1), i < list.Count ? string.Format(ScoreDisplayFormat, i + 1, list[i].Name, list[i].Score) : "");
+            {
+                int n = mFirstRow + i;
+                ChangeLabelText("Row" + (i + 1), n < list.Count ? string.Format(ScoreDisplayFormat, n + 1, list[n].Name, list[n].Score) : "");
+            }
             ChangeLabelText(ScoreBoardDescriptionLabel, list.Count == 0 ? "No scores yet" : list.Count + " scores");
-            ShowUpArrow(false);
-            ShowDownArrow(list.Count > rows);
+            ShowUpArrow(mFirstRow > 0);
+            ShowDownArrow(list.Count > mFirstRow + rows);
             UpdateTitle(mGlobal);
         }
 

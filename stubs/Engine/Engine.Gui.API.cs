@@ -14,10 +14,17 @@ namespace Engine.Gui.API
         /// <summary>The open layers, bottom to top.</summary>
         internal static readonly List<CLayer> Open = new List<CLayer>();
 
+        /// <summary>Closes the open layers top to bottom, as when every layer closes, then forgets all layers.</summary>
         internal static void Reset()
         {
+            while (Open.Count > 0)
+            {
+                CLayer layer = Open[Open.Count - 1];
+                Open.Remove(layer);
+                layer.IsOpen = false;
+                layer.OnClose(true);
+            }
             mLayers.Clear();
-            Open.Clear();
         }
 
         internal static void Add(CLayer layer) => mLayers[layer.Name] = layer;

@@ -108,6 +108,10 @@ namespace Engine.Gui
         internal readonly List<CWindow> Windows = new List<CWindow>();
         private readonly List<CActionGroup> mGroups = new List<CActionGroup>();
         private readonly Dictionary<CWindow, float> mTimed = new Dictionary<CWindow, float>();
+        private TVector2 mPosition;
+        private bool mPlaced;
+        /// <summary>"x,y widthxheight", "none" after SetDefaultClippingArea, null while never set.</summary>
+        private string mClip;
 
         public CLayer(CLayerParams param)
         {
@@ -157,7 +161,7 @@ namespace Engine.Gui
         public bool IsOpen { get; internal set; }
         public bool IsFadingOut => false;
         public bool CaptureInput { get; internal set; }
-        public TVector2 Position { get; set; }
+        public TVector2 Position { get => mPosition; set { mPosition = value; mPlaced = true; } }
 
         protected internal void CloseThisLayer() => LayerManager.CloseLayer(Name);
 
@@ -206,14 +210,15 @@ namespace Engine.Gui
 
         protected internal void ChangeLabelText(string labelName, StringBuilder text) => ChangeLabelText(labelName, text.ToString());
 
-        protected internal void SetClippingArea(int x, int y, int width, int height) { }
+        protected internal void SetClippingArea(int x, int y, int width, int height) => mClip = x + "," + y + " " + width + "x" + height;
 
-        protected internal void SetDefaultClippingArea() { }
+        protected internal void SetDefaultClippingArea() => mClip = "none";
 
-        /// <summary>Prints the layer: its name, then its visible windows.</summary>
+        /// <summary>Prints the layer: its name, position and clip where set, then its visible windows.</summary>
         internal virtual void Print(TextWriter output)
         {
-            output.WriteLine("== " + Name);
+            string position = mPlaced ? string.Format(" @{0:0},{1:0}", mPosition.X, mPosition.Y) : "";
+            output.WriteLine("== " + Name + position + (mClip == null ? "" : " clip " + mClip));
             foreach (CWindow window in Windows.Where(w => w.Visible && !(w is CLabel label && label.Text.ToString().Trim().Length == 0)))
                 output.WriteLine(window.Line());
         }
@@ -283,9 +288,11 @@ namespace Engine.Gui
                 SetFocus(first);
         }
 
-        /// <summary>Moves the focus: focus callbacks of the old (false) and the new (true) button.</summary>
+        /// <summary>Moves the focus: focus callbacks of the old (false) and the new (true) button; none if it has the focus.</summary>
         internal void SetFocus(CButton button)
         {
+            if (button == mFocus)
+                return;
             ClearFocus();
             mFocus = button;
             button.HasFocus = true;
@@ -303,15 +310,16 @@ namespace Engine.Gui
                 LayerManager.OpenLayer(button.Opens);
         }
 
-        /// <summary>Moves a spinner one step within its limits and calls its callback.</summary>
+        /// <summary>Moves a spinner one step within its limits and its items, and calls its callback.</summary>
         internal void Spin(CSpinner spinner, int step)
         {
             int index = spinner.CurrentIndex + step;
-            if (index < spinner.MinLimit || index > spinner.MaxLimit)
+            int max = System.Math.Min(spinner.MaxLimit, spinner.Items.Length - 1);
+            if (index < spinner.MinLimit || index > max)
             {
                 if (!spinner.Loop)
                     return;
-                index = index < spinner.MinLimit ? spinner.MaxLimit : spinner.MinLimit;
+                index = index < spinner.MinLimit ? max : spinner.MinLimit;
             }
             spinner.PreviousIndex = spinner.CurrentIndex;
             spinner.CurrentIndex = index;

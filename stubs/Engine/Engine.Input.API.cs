@@ -6,7 +6,7 @@ using Engine.Instrumentation;
 
 namespace Engine.Input.API
 {
-    /// <summary>One controller (0), signed in as "Player1", that can purchase.</summary>
+    /// <summary>One controller (0), signed in as "Player1", that can purchase unless a test says otherwise.</summary>
     public static class ControllerManager
     {
         private static readonly CController mController = new CController();
@@ -28,7 +28,7 @@ namespace Engine.Input.API
         {
             private float mAmount;
 
-            public bool CanPurchase => true;
+            public bool CanPurchase => Engine.Platform.CMarketplace.PurchaseAllowed;
             public PlayerIndex PlayerIndex => PlayerIndex.One;
             public TTime LeftMotorVibrationTimer { get; set; }
 

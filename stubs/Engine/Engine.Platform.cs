@@ -19,6 +19,9 @@ namespace Engine.Platform
         /// <summary>Set by tests only.</summary>
         internal static bool Paid;
 
+        /// <summary>Whether the player may purchase (IController.CanPurchase); turned off by tests only.</summary>
+        internal static bool PurchaseAllowed = true;
+
         /// <summary>A run that starts paid has nothing to announce.</summary>
         internal static void Reset() => mAnnounced = Paid;
 

@@ -1,7 +1,6 @@
 // Part of the plain stand-in for the engine that Dungeons was written against: headless, driven by typed commands.
 using System;
 using System.Globalization;
-using System.Linq;
 using Microsoft.Xna.Framework.Input;
 
 using Engine.Audio.API;
@@ -58,7 +57,7 @@ namespace Engine.Sprites
             switch (words[0])
             {
                 case "press":
-                    WithMenu(arg, (menu, button) => menu.Press(button));
+                    WithMenu(arg, (menu, button) => { menu.SetFocus(button); menu.Press(button); });
                     Frames(1);
                     break;
                 case "focus":
@@ -66,7 +65,8 @@ namespace Engine.Sprites
                     Frames(1);
                     break;
                 case "spin":
-                    WithMenu(arg, (menu, button) => menu.Spin((CSpinner)button, int.Parse(words[2], CultureInfo.InvariantCulture)));
+                    int step = int.Parse(words[2], CultureInfo.InvariantCulture);
+                    WithMenu(arg, (menu, button) => { CSpinner spinner = (CSpinner)button; menu.SetFocus(spinner); menu.Spin(spinner, step); });
                     Frames(1);
                     break;
                 case "accept": Pad(Buttons.A, 0); break;
@@ -92,14 +92,14 @@ namespace Engine.Sprites
             return words.Length > index ? Math.Max(1, (int)Math.Round(Number(words[index]) * CFrameClock.FramesPerSecond)) : 1;
         }
 
-        /// <summary>The top-most open menu that has button NAME.</summary>
+        /// <summary>Button NAME, shown, of the top-most open layer that takes input (a menu), as the pad reaches it.</summary>
         private static void WithMenu(string name, Action<CMenu, CButton> action)
         {
-            CMenu menu = LayerManager.Open.OfType<CMenu>().LastOrDefault(m => m.GetWindow(name) is CButton);
-            if (menu == null)
-                Console.Out.WriteLine("no button " + name + " on the open menus");
+            CMenu menu = LayerManager.TopInputLayer as CMenu;
+            if (!(menu?.GetWindow(name) is CButton button && button.Visible))
+                Console.Out.WriteLine("the top menu has no button " + name);
             else
-                action(menu, (CButton)menu.GetWindow(name));
+                action(menu, button);
         }
 
         /// <summary>One frame: purchase news, every open layer, the sounds.</summary>
