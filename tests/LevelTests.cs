@@ -121,7 +121,7 @@ namespace Tests
             Assert.Equal("Player1", Label("LevelResults", "Gamertag"));
             Assert.Contains("250", Label("LevelResults", "XP"));
             Assert.True(Profile.GetTotalScore() > 0);
-            Assert.Contains(CEventLog.History, l => l.StartsWith("local score Player1"));
+            Assert.Contains(CEventLog.History, l => l.StartsWith("local score Player1") && l.Contains("(mode 2,"));
             Assert.Contains(CEventLog.History, l => l.StartsWith("global score Player1"));
 
             Accept();
