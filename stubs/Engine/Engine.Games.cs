@@ -133,15 +133,17 @@ namespace Engine.Games
             ShowList();
         }
 
-        private List<ScoreBoardManager.CEntry> List => (mGlobal ? ScoreBoardManager.Global : ScoreBoardManager.Local).OrderByDescending(e => e.Score).ToList();
+        private List<ScoreBoardManager.CEntry> Entries => (mGlobal ? ScoreBoardManager.Global : ScoreBoardManager.Local).OrderByDescending(e => e.Score).ToList();
 
         private int Rows => Windows.Count(w => w.Name.StartsWith("Row"));
 
         /// <summary>Moves the shown rows by one entry; a held input waits for ScrollingDelay between steps.</summary>
         private void Scroll(int step, bool pressed)
         {
-            int first = System.Math.Clamp(mFirstRow + step, 0, System.Math.Max(0, List.Count - Rows));
-            if (first == mFirstRow || (!pressed && mSinceScroll < ScrollingDelay.FloatSeconds))
+            if (!pressed && mSinceScroll < ScrollingDelay.FloatSeconds)
+                return;
+            int first = System.Math.Clamp(mFirstRow + step, 0, System.Math.Max(0, Entries.Count - Rows));
+            if (first == mFirstRow)
                 return;
             mFirstRow = first;
             mSinceScroll = 0;
@@ -150,7 +152,7 @@ namespace Engine.Games
 
         private void ShowList()
         {
-            List<ScoreBoardManager.CEntry> list = List;
+            List<ScoreBoardManager.CEntry> list = Entries;
             int rows = Rows;
             for (int i = 0; i < rows; i++)
             {

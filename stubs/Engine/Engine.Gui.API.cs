@@ -18,12 +18,7 @@ namespace Engine.Gui.API
         internal static void Reset()
         {
             while (Open.Count > 0)
-            {
-                CLayer layer = Open[Open.Count - 1];
-                Open.Remove(layer);
-                layer.IsOpen = false;
-                layer.OnClose(true);
-            }
+                Close(Open[Open.Count - 1], true);
             mLayers.Clear();
         }
 
@@ -55,15 +50,16 @@ namespace Engine.Gui.API
             layer.OnOpen(param);
         }
 
-        public static void CloseLayer(string name)
+        public static void CloseLayer(string name) => Close(GetLayer(name), false);
+
+        private static void Close(CLayer layer, bool closingAllLayers)
         {
-            CLayer layer = GetLayer(name);
             if (layer == null || !layer.IsOpen)
                 return;
             Open.Remove(layer);
             layer.IsOpen = false;
-            CEventLog.Write("close " + name);
-            layer.OnClose(false);
+            CEventLog.Write("close " + layer.Name);
+            layer.OnClose(closingAllLayers);
         }
 
         public static CLayer GetLayer(string name) => name != null && mLayers.TryGetValue(name, out CLayer layer) ? layer : null;
