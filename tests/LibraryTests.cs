@@ -116,6 +116,17 @@ namespace Tests
       Assert.True(LicenseCrypto.VerifySignature(data, signature, key.ToShortBytes()));
       data[0] ^= 1;
       Assert.False(LicenseCrypto.VerifySignature(data, signature, key.ToShortBytes()));
+      Assert.Equal(key.ToShortBytes(), RsaPrivateCrtKeyParameters.FromBytes(key.ToFullBytes()).ToShortBytes());
+    }
+
+    [Fact]
+    public void InvertingStream_WritesInvertedBytes_AndLeavesTheCallersBufferAlone()
+    {
+      byte[] buffer = { 1, 2, 3 };
+      var inner = new System.IO.MemoryStream();
+      new InvertingStream(inner).Write(buffer, 0, buffer.Length);
+      Assert.Equal(new byte[] { 1, 2, 3 }, buffer);
+      Assert.Equal(new byte[] { 254, 253, 252 }, inner.ToArray());
     }
   }
 }

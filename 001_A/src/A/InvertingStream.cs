@@ -80,11 +80,12 @@ namespace A
 
         public override void Write(byte[] buffer, int offset, int count)
         {
+            byte[] inverted = new byte[count];
             for (int i = 0; i < count; i++)
             {
-                buffer[offset + i] = (byte)~buffer[offset + i];
+                inverted[i] = (byte)~buffer[offset + i];
             }
-            this.inner.Write(buffer, offset, count);
+            this.inner.Write(inverted, 0, count);
         }
     }
 }

@@ -123,7 +123,7 @@ namespace A
 			byte[] dPBytes = RsaKeyParameters.ReadBlock(data, ref offset);
 			byte[] dQBytes = RsaKeyParameters.ReadBlock(data, ref offset);
 			byte[] qInvBytes = RsaKeyParameters.ReadBlock(data, ref offset);
-			return new RsaPrivateCrtKeyParameters(new J(1, modulusBytes), new J(1, privateExponentBytes), new J(1, publicExponentBytes), new J(1, pBytes), new J(1, qBytes), new J(1, dPBytes), new J(1, dQBytes), new J(1, qInvBytes));
+			return new RsaPrivateCrtKeyParameters(new J(1, modulusBytes), new J(1, publicExponentBytes), new J(1, privateExponentBytes), new J(1, pBytes), new J(1, qBytes), new J(1, dPBytes), new J(1, dQBytes), new J(1, qInvBytes));
 		}
 
 		private static int ReadInt32(byte[] data, int offset)
@@ -199,7 +199,7 @@ namespace A
 				Array.Reverse(qInvBytes);
 				position += halfLength;
 				byte[] privateExponentBytes = new byte[modulusLength];
-				if (position + modulusLength + offset <= blob.Length)
+				if (position + modulusLength <= blob.Length)
 				{
 					Buffer.BlockCopy(blob, position, privateExponentBytes, 0, modulusLength);
 					Array.Reverse(privateExponentBytes);
