@@ -18,7 +18,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>The play jobs of characters (G12, G13, G14, G17) and the rules of doors, bots, chase music and the player.</summary>
+    /// <summary>The play jobs of characters and the rules of doors, bots, chase music and the player.</summary>
     [Collection("Host")]
     public class CharacterTests : IDisposable
     {
@@ -145,7 +145,7 @@ namespace Tests
         private static object MoveTo(Func<TVector3> point) => Do(() => Player.Position = point());
 
         [Fact]
-        public void G12_WalkRunStrafeTurnChangeCameraSwapWeaponsAttackAndHud()
+        public void WalkRunStrafeTurnChangeCameraSwapWeaponsAttackAndHud()
         {
             List<TVector3> at = new List<TVector3>();
             TVector3 forward = new TVector3();
@@ -187,7 +187,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G13_KeysOpenTheGateDoorsOpenOncePickupsAddAndDisappear()
+        public void KeysOpenTheGateDoorsOpenOncePickupsAddAndDisappear()
         {
             CTrigger gate = null, door = null;
             TVector3 front = new TVector3(), behind = new TVector3();
@@ -238,7 +238,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G14_BotsWakeNearChaseAttackDieAndHideAgainFarAway()
+        public void BotsWakeNearChaseAttackDieAndHideAgainFarAway()
         {
             bool allHidden = false, hiddenAgain = false;
             int awake = 0, damage = 0;
@@ -273,7 +273,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G17_FullDamageEndsPlayTheCameraFallsAndTheLevelIsLost()
+        public void FullDamageEndsPlayTheCameraFallsAndTheLevelIsLost()
         {
             float eye = 0;
             Engine.Cameras.CFirstPersonCamera camera = null;

@@ -15,7 +15,7 @@ using EngineGameMode = Engine.Games.Action.CGameMode;
 
 namespace Tests
 {
-    /// <summary>The level jobs G9, G10, G15, G16, G18, G19 and the rules of levels, game modes and profiles.</summary>
+    /// <summary>The level jobs and the rules of levels, game modes and profiles.</summary>
     [Collection("Host")]
     public class LevelTests
     {
@@ -67,7 +67,7 @@ namespace Tests
             Level(mode).Triggers.Where(t => t.Id == triggerId).Select(t => t.ItemAmount).ToArray();
 
         [Fact]
-        public void G9_LevelSetupSpendsXPUnlocksAWeaponAndStartMatchSavesAndLoads()
+        public void LevelSetupSpendsXPUnlocksAWeaponAndStartMatchSavesAndLoads()
         {
             string output = Host.Run("accept\npress DemoLevel\npress Easy\nfocus Strength\nspin Strength +1\nspin Strength +1\n"
                 + "spin Strength +1\nfocus MeleeWeapon\nspin MeleeWeapon +1\nx\naccept\npress StartMatch\n", hookLine: 3, hook: () =>
@@ -97,7 +97,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G10_LoadingShowsTheDescriptionAndRisingPercentagesThenCloses()
+        public void LoadingShowsTheDescriptionAndRisingPercentagesThenCloses()
         {
             string output = Host.Run("accept\npress DemoLevel\npress Easy\npress StartMatch\n" + string.Concat(Enumerable.Repeat("wait 0.034\n", 14)));
             output = output.Substring(output.IndexOf("> press StartMatch"));
@@ -112,7 +112,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G15_DemoLevelWonShowsResultsStoresTheScoreAndReturnsToTheMainMenu()
+        public void DemoLevelWonShowsResultsStoresTheScoreAndReturnsToTheMainMenu()
         {
             Host.Run(Demo);
             int saves = Count("profile saved");
@@ -131,7 +131,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G15_SinglePlayerAdvancesOnAWinRepeatsAfterALossAndShowsTheEpilogueAtTheEnd()
+        public void SinglePlayerAdvancesOnAWinRepeatsAfterALossAndShowsTheEpilogueAtTheEnd()
         {
             Host.Run(NewGame, paid: true);
             int saves = Count("profile saved");
@@ -160,7 +160,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G16_PauseStopsTheLevelCancelResumesAndQuitEndsWithoutResults()
+        public void PauseStopsTheLevelCancelResumesAndQuitEndsWithoutResults()
         {
             string output = Host.Run(Demo + "key Escape\nwait 1\n");
             Assert.True(Host.IsOpen("PauseMenu") && Mode("DemoGameMode").Paused);
@@ -181,7 +181,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G18_ProgressSurvivesARestart()
+        public void ProgressSurvivesARestart()
         {
             Host.Run(NewGame, paid: true);
             Win("SinglePlayerGameMode");
@@ -199,7 +199,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G19_VoiceSamplesPlayWhenPlayStartsAndWhenTheLevelIsLost()
+        public void VoiceSamplesPlayWhenPlayStartsAndWhenTheLevelIsLost()
         {
             Host.Run(Demo);
             Assert.Equal(1, Count("sound VoiceStart"));

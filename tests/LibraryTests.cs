@@ -15,7 +15,7 @@ namespace Tests
   public class LibraryTests
   {
     [Fact]
-    public void L1_EnumHelper_ListsValuesInOrder_AndParses()
+    public void EnumHelper_ListsValuesInOrder_AndParses()
     {
       Assert.Equal(Enum.GetValues(typeof(DayOfWeek)).Cast<object>(), EnumHelper.GetValues(typeof(DayOfWeek)));
       Assert.Throws<ArgumentNullException>(() => EnumHelper.GetValues(null));
@@ -29,7 +29,7 @@ namespace Tests
 
 #pragma warning disable 618
     [Fact]
-    public void L2_GlobalSettings_StoresLevel_AndGlobalForwards()
+    public void GlobalSettings_StoresLevel_AndGlobalForwards()
     {
       int old = GlobalSettings.ValidationLevel;
       try
@@ -50,7 +50,7 @@ namespace Tests
 
     // Licensing's serial list is static: everything touching it stays in this one test.
     [Fact]
-    public void L3_SerialNumbers_AreKeptOnce_AndTheLicenceCheckRefuses()
+    public void SerialNumbers_AreKeptOnce_AndTheLicenceCheckRefuses()
     {
       Assert.Empty(Licensing.SerialNumbers);
       Assert.Throws<InvalidOperationException>(() => CE.AB(1, "Component"));
@@ -71,7 +71,7 @@ namespace Tests
     }
 
     [Fact]
-    public void L4_HashSet_AddsFindsRemovesAndCounts()
+    public void HashSet_AddsFindsRemovesAndCounts()
     {
       var set = new LibSet(new[] { "a", "b", "a" });
       Assert.Equal(2, set.Count);

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>The menu jobs G1-G8 and the menu rules of the game, run through the console host.</summary>
+    /// <summary>The menu jobs and the menu rules of the game, run through the console host.</summary>
     [Collection("Host")]
     public class MenuTests
     {
@@ -28,7 +28,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G1_StartScreenCountsLoadingThenAcceptOpensMainMenu()
+        public void StartScreenCountsLoadingThenAcceptOpensMainMenu()
         {
             string output = Host.Run("accept\n");
             int[] percents = Regex.Matches(output, @"Loading: LOADING\.\.\. (\d+)%").Select(m => int.Parse(m.Groups[1].Value)).ToArray();
@@ -40,7 +40,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G2_DemoMainMenuUnlockShowsMarketplaceAndStaysUnpaid()
+        public void DemoMainMenuUnlockShowsMarketplaceAndStaysUnpaid()
         {
             string output = Host.Run("accept\nfocus Unlock\npress Unlock\n");
             Assert.True(Shown("MainMenu", "DemoLevel") && Shown("MainMenu", "Unlock"));
@@ -51,7 +51,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G2_UnlockWhereThePlayerMayNotPurchaseOpensPurchaseNotAllowed()
+        public void UnlockWhereThePlayerMayNotPurchaseOpensPurchaseNotAllowed()
         {
             string output = Host.Run("accept\npress Unlock\n", hookLine: 1, hook: () => Engine.Platform.CMarketplace.PurchaseAllowed = false);
             Assert.Contains("open PurchaseNotAllowedDialog", output);
@@ -59,7 +59,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G2_PurchaseSwitchesMainMenuToFullVersion()
+        public void PurchaseSwitchesMainMenuToFullVersion()
         {
             string output = Host.Run("accept\nfocus Unlock\nwait 0.1\n", hookLine: 2, hook: Host.Pay);
             Assert.Contains("open PurchaseConfirmationDialog", output);
@@ -69,7 +69,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G3_DemoNewGameMenuDisablesHardAndStartsTheDemoMode()
+        public void DemoNewGameMenuDisablesHardAndStartsTheDemoMode()
         {
             string output = Host.Run("accept\npress DemoLevel\nfocus Hard\npress Hard\n");
             Assert.Contains("[Hard] Hard (disabled) <", output);
@@ -82,7 +82,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G3_PaidNewGameStartsSinglePlayerAndCancelReturns()
+        public void PaidNewGameStartsSinglePlayerAndCancelReturns()
         {
             Host.Run("accept\npress NewGame\npress Easy\n", paid: true);
             Assert.True(Host.IsOpen("SinglePlayerGameMode"));
@@ -94,7 +94,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G4_NewGameWithSavedProgressAsksToOverwrite()
+        public void NewGameWithSavedProgressAsksToOverwrite()
         {
             SaveProgress(3, 2);
             Host.Run("accept\npress NewGame\ncancel\n", paid: true, keepProfiles: true);
@@ -108,7 +108,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G4_ResumeOpensTheFarthestLevelWithTheSavedDifficulty()
+        public void ResumeOpensTheFarthestLevelWithTheSavedDifficulty()
         {
             SaveProgress(2, 2);
             Host.Run("accept\npress ResumeGame\n", paid: true, keepProfiles: true);
@@ -119,7 +119,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G5_OptionsAreStoredSavedAndShownAfterARestart()
+        public void OptionsAreStoredSavedAndShownAfterARestart()
         {
             string output = Host.Run("accept\npress Options\nspin InvertYAxis +1\nspin AimingSensitivityX -1\nspin MusicVolume -1\nspin Rumble +1\ncancel\n");
             Assert.Contains("profile saved", output);
@@ -134,7 +134,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G6_ScoreBoardTogglesLocalAndGlobalAndAcceptLeaves()
+        public void ScoreBoardTogglesLocalAndGlobalAndAcceptLeaves()
         {
             Host.Run("accept\npress Scores\n");
             Assert.True(Shown("ScoreBoard", "LocalTitle") && Shown("ScoreBoard", "ToggleGlobal"));
@@ -151,7 +151,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G7_CharacterSetupOpensWithThreeSpinnersAndCancelCloses()
+        public void CharacterSetupOpensWithThreeSpinnersAndCancelCloses()
         {
             string output = Host.Run("accept\npress Character\ncancel\n");
             Assert.Contains("open CharacterSetup", output);
@@ -163,7 +163,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G8_EpilogueClosesOnAcceptOrAfterItsTimeAndOpensMainMenu()
+        public void EpilogueClosesOnAcceptOrAfterItsTimeAndOpensMainMenu()
         {
             void ShowEpilogue()
             {
