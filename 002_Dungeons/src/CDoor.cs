@@ -87,7 +87,7 @@ namespace Dungeons
     private void OnEnterClosingState()
     {
       // A plain door reuses its opening sound for closing.
-      string soundName = (Id == 2) ? "GateClose" : "DoorOpen";
+      string soundName = (Id == (int)ETriggerId.Gate) ? "GateClose" : "DoorOpen";
 
       Engine.Audio.API.SoundPlayer.PlaySound3D(soundName, Position);
     }
@@ -116,7 +116,7 @@ namespace Dungeons
 
     private void OnEnterOpeningState()
     {
-      string soundName = (Id == 2) ? "GateOpen" : "DoorOpen";
+      string soundName = (Id == (int)ETriggerId.Gate) ? "GateOpen" : "DoorOpen";
 
       Engine.Audio.API.SoundPlayer.PlaySound3D(soundName, Position);
     }
@@ -148,7 +148,7 @@ namespace Dungeons
     private int OnLoopOpenState(TTime elapsed)
     {
       // Only the gate closes again, and only after the player has been seen behind it.
-      EState nextState = (Id == 2 && !mPlayerInFront) ? EState.Closing : EState.Open;
+      EState nextState = (Id == (int)ETriggerId.Gate && !mPlayerInFront) ? EState.Closing : EState.Open;
 
       return (int)nextState;
     }
@@ -172,14 +172,14 @@ namespace Dungeons
 
     public void OnTrigger(TVector3 playerPos)
     {
-      if (Id == 1)
+      if (Id == (int)ETriggerId.Door)
       {
         if (Open())
         {
           Disable(false);
         }
       }
-      else if (Id == 2)
+      else if (Id == (int)ETriggerId.Gate)
       {
         // Gate triggers record the player's side every time, which drives the closing in
         // OnLoopOpenState.

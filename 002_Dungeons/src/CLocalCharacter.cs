@@ -80,7 +80,7 @@ namespace Dungeons
                 cameraBounceHeight = customProp.GetFloatProperty("CameraBounceHeight");
             }
             // camera
-            mCamera = new CPlayerCamera(0, param.LocalIndex, false, flashLightName,
+            mCamera = new CPlayerCamera((int)ESubEntityId.Camera, param.LocalIndex, false, flashLightName,
                 flashLightOffset, cameraBounceHeight);
             AddSubEntity(mCamera);
 
@@ -107,14 +107,14 @@ namespace Dungeons
             }
 
             // weapon events
-            RegisterTextureAnimationEventHandlers(3, SwapInAnimationEventHandler);
-            // Animation 2 is the attack; of its events, index 0 plays the fire sound and later
-            // ones fire the weapon (see AttackAnimationEventHandler).
-            RegisterTextureAnimationEventHandlers(2, AttackAnimationEventHandler, AttackAnimationEventHandler, AttackAnimationEventHandler);
+            RegisterTextureAnimationEventHandlers((int)EWeaponAnimationId.SwapIn, SwapInAnimationEventHandler);
+            // Of the attack animation's events, index 0 plays the fire sound and later ones fire
+            // the weapon (see AttackAnimationEventHandler).
+            RegisterTextureAnimationEventHandlers((int)EWeaponAnimationId.Attack, AttackAnimationEventHandler, AttackAnimationEventHandler, AttackAnimationEventHandler);
 
             // sounds
-            AddSoundSource(1, "PlayerFootStep");
-            AddSoundSource(2, "PlayerImpact");
+            AddSoundSource((int)ESoundId.FootStep, "PlayerFootStep");
+            AddSoundSource((int)ESoundId.Hurt, "PlayerImpact");
         }
 
         public override void Release()
@@ -148,13 +148,12 @@ namespace Dungeons
                 // x
                 switch (profileData.AimingSensitivityX)
                 {
-                    // Setting 1 multiplies by the template factor and setting 2 divides by it; any
-                    // other value keeps 1.0. With a factor of 2, setting 1 gives 2.0 and setting 2
-                    // gives 0.5.
-                    case 1:
+                    // High multiplies by the template factor and Low divides by it; any other
+                    // value keeps 1.0. With a factor of 2, High gives 2.0 and Low gives 0.5.
+                    case (int)EAimingSensitivity.High:
                         sensitivity.X *= CharacterTemplate.LookSensitivityFactor.X;
                         break;
-                    case 2:
+                    case (int)EAimingSensitivity.Low:
                         sensitivity.X /= CharacterTemplate.LookSensitivityFactor.X;
                         break;
                     default: break;
@@ -162,10 +161,10 @@ namespace Dungeons
                 // y
                 switch (profileData.AimingSensitivityY)
                 {
-                    case 1:
+                    case (int)EAimingSensitivity.High:
                         sensitivity.Y *= CharacterTemplate.LookSensitivityFactor.Y;
                         break;
-                    case 2:
+                    case (int)EAimingSensitivity.Low:
                         sensitivity.Y /= CharacterTemplate.LookSensitivityFactor.Y;
                         break;
                     default: break;
@@ -219,8 +218,8 @@ namespace Dungeons
         {
             base.EnableDisplay(enable);
 
-            // minimap is not shown at difficulty level 2
-            var showMinimap = (CharacterParams.LevelDifficulty != 2);
+            // minimap is not shown on Hard
+            var showMinimap = (CharacterParams.LevelDifficulty != (int)EDifficulty.Hard);
             if (enable)
             {
                 if (showMinimap) Engine.Gui.API.LayerManager.OpenLayer("Minimap", null);
@@ -280,14 +279,14 @@ namespace Dungeons
             // process
             switch (trigger.Id)
             {
-                case 1: // open door
+                case (int)ETriggerId.Door: // open door
                     {
                         CDoor door = trigger as CDoor;
                         if (door != null)
                             door.OnTrigger(this.Position);
                     }
                     break;
-                case 2:  // open gate (go to next level)
+                case (int)ETriggerId.Gate:  // open gate (go to next level)
                     // Without a display the locked message cannot show, so control falls to the
                     // else branch, which still checks the item count before opening.
                     if (display != null && mPickedItems < TargetItems)
@@ -302,7 +301,7 @@ namespace Dungeons
                             door.OnTrigger(this.Position);
                     }
                     break;
-                case 6:  // item collected
+                case (int)ETriggerId.Key:  // item collected
                     // The trigger is disabled before it is counted so one pickup cannot be
                     // collected twice.
                     trigger.Disable(true);
@@ -310,7 +309,7 @@ namespace Dungeons
                     mPickedItems += trigger.ItemAmount;
                     UpdateItemsDisplay(true);
                     break;
-                case 3: // ammo collected
+                case (int)ETriggerId.Ammo: // ammo collected
                     trigger.Disable(true);
                     Engine.Audio.API.SoundPlayer.PlaySound("PickItem");
                     AddClipsToAllWeapons(trigger.ItemAmount);
@@ -320,7 +319,7 @@ namespace Dungeons
                         display.UpdateAmmoDisplay(ActiveWeapon, true);
                     }
                     break;
-                case 4:   // health collected
+                case (int)ETriggerId.Health:   // health collected
                     trigger.Disable(true);
                     Engine.Audio.API.SoundPlayer.PlaySound("PickItem");
                     DecreaseDamage(trigger.ItemAmount, true);
@@ -330,7 +329,7 @@ namespace Dungeons
                         display.UpdateDamageDisplay(Damage, MaxDamage, false, true);
                     }
                     break;
-                case 5:   // gold collected
+                case (int)ETriggerId.Gold:   // gold collected
                     trigger.Disable(true);
                     Engine.Audio.API.SoundPlayer.PlaySound("PickItem");
                     // Easy difficulty gives 25% more gold using integer math; 10 becomes 12 and 3
@@ -426,14 +425,14 @@ namespace Dungeons
             if (mWeaponAnimation != null && mWeaponAnimation.Finished)
             {
                 // require certain animations
-                if (mWeaponAnimation.Id == 3 || mWeaponAnimation.Id == 2)
+                if (mWeaponAnimation.Id == (int)EWeaponAnimationId.SwapIn || mWeaponAnimation.Id == (int)EWeaponAnimationId.Attack)
                 {
                     // get normal animation
                     IWeapon weapon = ActiveWeapon;
                     if (weapon != null && !weapon.AmmoExhausted)
                     {
                         // get attack animation
-                        mWeaponAnimation = weapon.GetTextureAnimation(2);
+                        mWeaponAnimation = weapon.GetTextureAnimation((int)EWeaponAnimationId.Attack);
                         if (mWeaponAnimation != null)
                         {
                             // play
@@ -444,7 +443,7 @@ namespace Dungeons
                     }
                 }
             }
-            else if (mWeaponAnimation != null && mWeaponAnimation.Id == 2 && mWeaponAnimation.AllEventsDispatched())
+            else if (mWeaponAnimation != null && mWeaponAnimation.Id == (int)EWeaponAnimationId.Attack && mWeaponAnimation.AllEventsDispatched())
             {
                 // remember attack attempt
                 mAttackQueued = true;
@@ -457,7 +456,7 @@ namespace Dungeons
             {
                 // allow swapping weapons if not attacking
                 return (mWeaponAnimation != null && mWeaponAnimation.Finished
-                    && (mWeaponAnimation.Id == 3 || mWeaponAnimation.Id == 2));
+                    && (mWeaponAnimation.Id == (int)EWeaponAnimationId.SwapIn || mWeaponAnimation.Id == (int)EWeaponAnimationId.Attack));
             }
         }
 
@@ -465,7 +464,7 @@ namespace Dungeons
         {
             get
             {
-                return (mWeaponAnimation != null && mWeaponAnimation.Id == 2 && !mWeaponAnimation.Finished);
+                return (mWeaponAnimation != null && mWeaponAnimation.Id == (int)EWeaponAnimationId.Attack && !mWeaponAnimation.Finished);
             }
         }
 
@@ -480,12 +479,12 @@ namespace Dungeons
             if (prev != null)
             {
                 // start swapping weapon out
-                mWeaponAnimation = prev.GetTextureAnimation(4);
+                mWeaponAnimation = prev.GetTextureAnimation((int)EWeaponAnimationId.SwapOut);
             }
             else if (next != null)
             {
                 // start swapping weapon in
-                mWeaponAnimation = next.GetTextureAnimation(3);
+                mWeaponAnimation = next.GetTextureAnimation((int)EWeaponAnimationId.SwapIn);
             }
 
             // play
@@ -805,14 +804,14 @@ namespace Dungeons
             if (mWeaponAnimation != null)
             {
                 // A finished swap-out hands over to the active weapon's swap-in animation.
-                if (mWeaponAnimation.Id == 4 && mWeaponAnimation.Finished)
+                if (mWeaponAnimation.Id == (int)EWeaponAnimationId.SwapOut && mWeaponAnimation.Finished)
                 {
                     // start swapping weapon in
                     IWeapon weapon = ActiveWeapon;
                     if (weapon != null)
                     {
                         // get texture animation
-                        mWeaponAnimation = weapon.GetTextureAnimation(3);
+                        mWeaponAnimation = weapon.GetTextureAnimation((int)EWeaponAnimationId.SwapIn);
                         if (mWeaponAnimation != null)
                         {
                             mWeaponAnimation.SpeedFactor = mAttackSpeedFactor;
@@ -820,7 +819,7 @@ namespace Dungeons
                         }
                     }
                 }
-                else if (mWeaponAnimation.Id == 2 && mWeaponAnimation.Finished && mAttackQueued)
+                else if (mWeaponAnimation.Id == (int)EWeaponAnimationId.Attack && mWeaponAnimation.Finished && mAttackQueued)
                 {
                     mAttackQueued = false;
                     // Running a queued attack here skips this frame's animation update, and the
