@@ -30,14 +30,14 @@ namespace Dungeons
       mGoldAmount = 0;
       mKeys = 0;
 
-      CPropertyParser cPropertyParser = param.GetCustomProperties();
+      CPropertyParser propertyParser = param.GetCustomProperties();
 
-      mMaxSimultaneousBots = cPropertyParser.GetIntProperty("MaxSimultaneousBots");
-      mSpawnDistanceMin = cPropertyParser.GetFloatProperty("BotSpawnDistanceMin");
-      mSpawnDistanceMax = cPropertyParser.GetFloatProperty("BotSpawnDistanceMax");
-      mHealthPoints = cPropertyParser.GetIntProperty("Health");
-      mArrows = cPropertyParser.GetIntProperty("Arrows");
-      mGoldAmount = cPropertyParser.GetIntProperty("Gold");
+      mMaxSimultaneousBots = propertyParser.GetIntProperty("MaxSimultaneousBots");
+      mSpawnDistanceMin = propertyParser.GetFloatProperty("BotSpawnDistanceMin");
+      mSpawnDistanceMax = propertyParser.GetFloatProperty("BotSpawnDistanceMax");
+      mHealthPoints = propertyParser.GetIntProperty("Health");
+      mArrows = propertyParser.GetIntProperty("Arrows");
+      mGoldAmount = propertyParser.GetIntProperty("Gold");
     }
 
     protected override void End()

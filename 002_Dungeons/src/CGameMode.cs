@@ -146,71 +146,71 @@ namespace Dungeons
 	    //
         private void OnWalkForwardDigital(TAction action, EControllerId controllerId)
 	    {
-            CLocalCharacter lClient = GetLocalCharacter(controllerId) as CLocalCharacter;
-            if (lClient != null)
+            CLocalCharacter localCharacter = GetLocalCharacter(controllerId) as CLocalCharacter;
+            if (localCharacter != null)
             {            
-                lClient.Walk(new TVector2(0, 1));
+                localCharacter.Walk(new TVector2(0, 1));
             }
 	    }
         private void OnWalkBackwardDigital(TAction action, EControllerId controllerId)
 	    {
-            CLocalCharacter lClient = GetLocalCharacter(controllerId) as CLocalCharacter;
-            if (lClient != null)
+            CLocalCharacter localCharacter = GetLocalCharacter(controllerId) as CLocalCharacter;
+            if (localCharacter != null)
             {            
-                lClient.Walk(new TVector2(0, -1));
+                localCharacter.Walk(new TVector2(0, -1));
             }
 	    }
         private void OnWalkLeftDigital(TAction action, EControllerId controllerId)
         {
-            CLocalCharacter lClient = GetLocalCharacter(controllerId) as CLocalCharacter;
-            if (lClient != null)
+            CLocalCharacter localCharacter = GetLocalCharacter(controllerId) as CLocalCharacter;
+            if (localCharacter != null)
             {
-                lClient.Walk(new TVector2(-1, 0));
+                localCharacter.Walk(new TVector2(-1, 0));
             }
         }
         private void OnWalkRightDigital(TAction action, EControllerId controllerId)
         {
-            CLocalCharacter lClient = GetLocalCharacter(controllerId) as CLocalCharacter;
-            if (lClient != null)
+            CLocalCharacter localCharacter = GetLocalCharacter(controllerId) as CLocalCharacter;
+            if (localCharacter != null)
             {
-                lClient.Walk(new TVector2(1, 0));
+                localCharacter.Walk(new TVector2(1, 0));
             }
         }
         private void OnWalkAnalog(TAction action, EControllerId controllerId)
 	    {
-            CLocalCharacter lClient = GetLocalCharacter(controllerId) as CLocalCharacter;
-            if (lClient != null)
+            CLocalCharacter localCharacter = GetLocalCharacter(controllerId) as CLocalCharacter;
+            if (localCharacter != null)
             {            
                 // Analog stick values are passed straight through, so walk speed scales with how
                 // far the stick is pushed.
-                lClient.Walk(new TVector2(action.Analog.X, action.Analog.Y));
+                localCharacter.Walk(new TVector2(action.Analog.X, action.Analog.Y));
             }
 	    }
         private void OnStopWalking(TAction action, EControllerId controllerId)
         {
-            CLocalCharacter lClient = GetLocalCharacter(controllerId) as CLocalCharacter;
-            if (lClient != null)
+            CLocalCharacter localCharacter = GetLocalCharacter(controllerId) as CLocalCharacter;
+            if (localCharacter != null)
             {            
-                lClient.ResetLinearVelocity();
+                localCharacter.ResetLinearVelocity();
             }
 	    }
 	    private void OnTurnAnalog(TAction action, EControllerId controllerId)
 	    {
-            CLocalCharacter lClient = GetLocalCharacter(controllerId) as CLocalCharacter;
-            if (lClient != null)
+            CLocalCharacter localCharacter = GetLocalCharacter(controllerId) as CLocalCharacter;
+            if (localCharacter != null)
             {            
                 // Both stick axes are negated to match the turn direction used by the mouse
                 // handler.
-                lClient.Turn(new TVector2(-action.Analog.X, -action.Analog.Y)); 
+                localCharacter.Turn(new TVector2(-action.Analog.X, -action.Analog.Y)); 
             }
 	    }
 	    private void OnTurnMouse(TAction action, EControllerId controllerId)
 	    {
-            CLocalCharacter lClient = GetLocalCharacter(controllerId) as CLocalCharacter;
-            if (lClient != null)
+            CLocalCharacter localCharacter = GetLocalCharacter(controllerId) as CLocalCharacter;
+            if (localCharacter != null)
             {            
                 // Turn controller sign is negative sometimes, but turn mouse is positive, so set static sensitivity value
-                    lClient.Turn(new TVector2(action.MouseMove.X * -0.1f, action.MouseMove.Y * 0.1f)); 
+                    localCharacter.Turn(new TVector2(action.MouseMove.X * -0.1f, action.MouseMove.Y * 0.1f)); 
             }
 	    }
 
@@ -219,56 +219,56 @@ namespace Dungeons
 	    //
         private void OnChangeCamera(TAction action, EControllerId controllerId)
 	    {
-            CLocalCharacter lClient = GetLocalCharacter(controllerId) as CLocalCharacter;
+            CLocalCharacter localCharacter = GetLocalCharacter(controllerId) as CLocalCharacter;
             // Camera changes, weapon changes and attacks are ignored unless the character is
             // playing.
-            if (lClient != null && lClient.IsPlaying)
+            if (localCharacter != null && localCharacter.IsPlaying)
             {            
-                lClient.ChangeCamera();
+                localCharacter.ChangeCamera();
             }
         }
 
         private void OnNextWeapon(TAction action, EControllerId controllerId)
         {
-            CLocalCharacter lClient = GetLocalCharacter(controllerId) as CLocalCharacter;
-            if (lClient != null && lClient.IsPlaying && lClient.CanSwapWeapon)
+            CLocalCharacter localCharacter = GetLocalCharacter(controllerId) as CLocalCharacter;
+            if (localCharacter != null && localCharacter.IsPlaying && localCharacter.CanSwapWeapon)
             {
-                lClient.SelectNextWeapon();
+                localCharacter.SelectNextWeapon();
             }
         }
 
         private void OnPrevWeapon(TAction action, EControllerId controllerId)
         {
-            CLocalCharacter lClient = GetLocalCharacter(controllerId) as CLocalCharacter;
-            if (lClient != null && lClient.IsPlaying && lClient.CanSwapWeapon)
+            CLocalCharacter localCharacter = GetLocalCharacter(controllerId) as CLocalCharacter;
+            if (localCharacter != null && localCharacter.IsPlaying && localCharacter.CanSwapWeapon)
             {
-                lClient.SelectPreviousWeapon();
+                localCharacter.SelectPreviousWeapon();
             }
         }
 
         private void OnSwapWeapon(TAction action, EControllerId controllerId)
         {
-            CLocalCharacter lClient = GetLocalCharacter(controllerId) as CLocalCharacter;
+            CLocalCharacter localCharacter = GetLocalCharacter(controllerId) as CLocalCharacter;
             // Scroll is read only for mouse actions; a zero scroll changes nothing.
-            if (lClient != null && lClient.IsPlaying && lClient.CanSwapWeapon && action.IsMouse)
+            if (localCharacter != null && localCharacter.IsPlaying && localCharacter.CanSwapWeapon && action.IsMouse)
             {
                 if (action.MouseScroll > 0)
                 {
-                    lClient.SelectNextWeapon();
+                    localCharacter.SelectNextWeapon();
                 }
                 else if (action.MouseScroll < 0)
                 {
-                    lClient.SelectPreviousWeapon();
+                    localCharacter.SelectPreviousWeapon();
                 }
             }
         }
 
         private void OnFireWeapon(TAction action, EControllerId controllerId)
         {
-            CLocalCharacter lClient = GetLocalCharacter(controllerId) as CLocalCharacter;
-            if (lClient != null && lClient.IsPlaying)
+            CLocalCharacter localCharacter = GetLocalCharacter(controllerId) as CLocalCharacter;
+            if (localCharacter != null && localCharacter.IsPlaying)
             {
-                lClient.Attack();
+                localCharacter.Attack();
             }
         }
     }

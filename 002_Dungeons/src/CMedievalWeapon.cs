@@ -20,8 +20,8 @@ namespace Dungeons
       AutoPlayFireSound = false;
       AutoPlaySwapInSound = false;
 
-      CPropertyParser cPropertyParser = param.GetCustomProperties();
-      IsRanged = cPropertyParser.GetBoolProperty("Ranged");
+      CPropertyParser propertyParser = param.GetCustomProperties();
+      IsRanged = propertyParser.GetBoolProperty("Ranged");
     }
 
     public override void Release()

@@ -182,12 +182,12 @@ namespace Dungeons
             {
                 // Health is shown as what remains, max minus damage, clamped at 0; damage 30 of
                 // max 100 shows 70.
-                int idamage = (int)CMath.Max(maxDamage - damage, 0);
+                int health = CMath.Max(maxDamage - damage, 0);
                 int i = 0;
                 StringBuilder text = mHealthDigits.Text;
                 // The number is written from index 0 into the label's own buffer, then the rest is
                 // padded with spaces so longer old digits are overwritten.
-                CStringHelper.CopyNumberDigitsLeftAlign(idamage, text, ref i);
+                CStringHelper.CopyNumberDigitsLeftAlign(health, text, ref i);
                 CStringHelper.FillString(' ', text, i);
                 if (blink)
                 {
@@ -236,10 +236,10 @@ namespace Dungeons
             if (weapon != null && mAmmoLabel != null && mAmmoDigits != null)
             {
                 // hide ammo display if melee weapon active
-                CMedievalWeapon medWeapon = weapon as CMedievalWeapon;
+                CMedievalWeapon medievalWeapon = weapon as CMedievalWeapon;
                 // Any weapon that is not a CMedievalWeapon counts as melee, so its ammo counter is
                 // hidden.
-                bool ranged = (medWeapon != null && medWeapon.IsRanged);
+                bool ranged = (medievalWeapon != null && medievalWeapon.IsRanged);
                 mAmmoLabel.Visible = ranged;
                 mAmmoDigits.Visible = ranged;
                 if (ranged)
@@ -262,15 +262,15 @@ namespace Dungeons
         // Update crosshair
         public void UpdateCrosshair(IWeapon weapon)
         {
-            CMedievalWeapon mw = weapon as CMedievalWeapon;
+            CMedievalWeapon medievalWeapon = weapon as CMedievalWeapon;
             // A weapon that is not a CMedievalWeapon leaves both crosshairs in their previous
             // state.
-            if (mw != null)
+            if (medievalWeapon != null)
             {
-                bool ranged = mw.IsRanged;
+                bool ranged = medievalWeapon.IsRanged;
                 // The red crosshair replaces the white one while a ranged weapon is aimed at an
                 // enemy; melee weapons show neither.
-                bool aiming = (ranged && mw.IsAimingAtEnemy);
+                bool aiming = (ranged && medievalWeapon.IsAimingAtEnemy);
                 if (mWhiteCrosshair != null)
                 {
                     mWhiteCrosshair.Visible = (ranged && !aiming);

@@ -15,15 +15,15 @@ namespace Dungeons
     public CMinimapLayer(CLayerParams param)
       : base(param)
     {
-      CPropertyParser cPropertyParser = param.GetCustomProperties();
+      CPropertyParser propertyParser = param.GetCustomProperties();
 
-      mClipX = cPropertyParser.GetIntProperty("ClipX");
-      mClipY = cPropertyParser.GetIntProperty("ClipY");
-      mClipWidth = cPropertyParser.GetIntProperty("ClipWidth");
-      mClipHeight = cPropertyParser.GetIntProperty("ClipHeight");
+      mClipX = propertyParser.GetIntProperty("ClipX");
+      mClipY = propertyParser.GetIntProperty("ClipY");
+      mClipWidth = propertyParser.GetIntProperty("ClipWidth");
+      mClipHeight = propertyParser.GetIntProperty("ClipHeight");
 
-      mFullMapX = cPropertyParser.GetIntProperty("FullMapX");
-      mFullMapY = cPropertyParser.GetIntProperty("FullMapY");
+      mFullMapX = propertyParser.GetIntProperty("FullMapX");
+      mFullMapY = propertyParser.GetIntProperty("FullMapY");
 
       // Centre of the clip rectangle, in the same units as the clip properties; for example clip
       // 10,20 sized 200x100 gives centre 110,70.
