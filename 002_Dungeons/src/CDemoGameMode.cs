@@ -77,11 +77,6 @@ namespace Dungeons
         // ----------------------------------------------------------------------
         public override void QuitLevel( bool closingAllLayers )
         {
-            bool finished = LevelFinished;
-            // Read before the base call, matching the single-player mode; neither value changes
-            // what happens here.
-            bool achievedObjective = finished && LevelObjectiveAchieved;
-
             base.QuitLevel( closingAllLayers );
 
             Engine.Gui.API.LayerManager.CloseLayer( "BlackScreen" );

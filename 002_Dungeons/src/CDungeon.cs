@@ -359,7 +359,7 @@ namespace Dungeons
 
         public void UpdateMinimap(TVector3 playerPos, TAngle playerOrientation)
         {
-            if ((mTileMap != null))
+            if (mTileMap != null)
             {
                 // Positions at or below -4 in height are ignored, for example while falling
                 // through the floor, so the minimap and arrow stay on the last valid spot.

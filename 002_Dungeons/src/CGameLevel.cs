@@ -103,7 +103,7 @@ namespace Dungeons
           spawnPoints = mDungeon.GetSpawnPoints("HealthSpawnPoint");
           // Total health is divided evenly and rounded; for example 100 over 3 points gives 33
           // each.
-          amount = (spawnPoints.Size > 0) ? CMath.Round((float)mHealthPoints / (float)spawnPoints.Size) : 0;
+          amount = (spawnPoints.Size > 0) ? CMath.Round((float)mHealthPoints / spawnPoints.Size) : 0;
 
           DistributeTriggers(spawnPoints, amount, "Health");
         }
@@ -122,7 +122,7 @@ namespace Dungeons
         if(profileData != null && profileData.IsRangedWeaponValid())
         {
           spawnPoints = mDungeon.GetSpawnPoints("AmmoSpawnPoint");
-          amount = (spawnPoints.Size > 0) ? CMath.Round((float)mArrows / (float)spawnPoints.Size) : 0;
+          amount = (spawnPoints.Size > 0) ? CMath.Round((float)mArrows / spawnPoints.Size) : 0;
 
           DistributeTriggers(spawnPoints, amount, "Ammo");
         }
@@ -278,9 +278,7 @@ namespace Dungeons
     {
       get
       {
-        bool objective = base.ObjectiveAchieved;
-       
-        return objective;
+        return base.ObjectiveAchieved;
       }
     }
 

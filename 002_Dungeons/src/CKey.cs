@@ -15,7 +15,7 @@ namespace Dungeons
 		protected override void Update(Engine.TTime elapsed)
 		{
 			// Spins 90 degrees per second, one full turn every 4 seconds.
-			RotateModel(new Engine.TAngle3((float)(90.0f * elapsed.FloatSeconds), 0,0));
+			RotateModel(new Engine.TAngle3(90.0f * elapsed.FloatSeconds, 0,0));
 		}
 	}
 }

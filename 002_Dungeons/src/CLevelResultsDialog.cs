@@ -57,8 +57,6 @@ namespace Dungeons
             // Only entry 0, the local player, is shown; with no entries the labels stay unchanged.
             if (results.NumEntries > 0)
             {
-                CWindow topWindow = this.GetWindow("LevelTime");
-
                 //
                 // Level results, local player only 
                 //

@@ -296,7 +296,7 @@ namespace Dungeons
                 cam.Position = position;
                 // The absolute roll, here 55 times factor, is passed to Roll together with the
                 // same false flag that ResetRoll uses.
-                cam.Roll( new TAngle( (55) * factor ), false );
+                cam.Roll( new TAngle( 55 * factor ), false );
             }
         }
 

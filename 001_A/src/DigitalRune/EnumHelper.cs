@@ -31,7 +31,7 @@ namespace DigitalRune
 			bool result;
 			try
 			{
-				value = (T)((object)Enum.Parse(typeof(T), text, ignoreCase));
+				value = (T)Enum.Parse(typeof(T), text, ignoreCase);
 				result = true;
 			}
 			catch (Exception)
